@@ -1,0 +1,9 @@
+namespace Dorlavio
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    class uint8
+    {
+    }
+}
