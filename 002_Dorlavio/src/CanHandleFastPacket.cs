@@ -314,7 +314,7 @@ namespace Dorlavio
             // after 8 messages, so the counter cycles 0-7.
             sequence_number += 0x20;
 
-            msg.MsgType = MsgTypes.TYPE_EXT_DATA;
+            msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
             msg.ID = (UInt32)PGN130820;
 
@@ -391,7 +391,7 @@ namespace Dorlavio
 
             sequence_number += 0x20;
 
-            msg.MsgType = MsgTypes.TYPE_EXT_DATA;
+            msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
             msg.ID = (UInt32)PGN130820;
 
@@ -466,7 +466,7 @@ namespace Dorlavio
 
             sequence_number += 0x20;
 
-            msg.MsgType = MsgTypes.TYPE_EXT_DATA;
+            msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
             msg.ID = 234816496;
 
@@ -522,7 +522,7 @@ namespace Dorlavio
 
             sequence_number += 0x20;
 
-            msg.MsgType = MsgTypes.TYPE_EXT_DATA;
+            msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
             msg.ID = 234816496;
 
@@ -586,7 +586,7 @@ namespace Dorlavio
 
             sequence_number += 0x20;
 
-            msg.MsgType = MsgTypes.TYPE_EXT_DATA;
+            msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
             msg.ID = 234818032;
 
@@ -625,7 +625,7 @@ namespace Dorlavio
                 hartbeatSequenceCounter = 0x00;
             }
 
-            msg.MsgType = MsgTypes.TYPE_EXT_DATA;
+            msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
             msg.ID = 502272496;
 
@@ -652,7 +652,7 @@ namespace Dorlavio
         {
             TCLightMsg msg = new TCLightMsg();
 
-            msg.MsgType = MsgTypes.TYPE_EXT_DATA;
+            msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 3;
             msg.ID = 418054128;
 

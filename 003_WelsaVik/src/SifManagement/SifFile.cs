@@ -577,7 +577,7 @@ namespace SifManagement {
         }
 
 
-        internal ImageData getImageFile(string name, WelsaVik.ImageType type, bool containsCrc) {
+        internal ImageData getImageFile(string name, WelsaVik.ImageType type, bool containsCrc = false) {
             ImageData imageFile = null;
             if (type == ImageType.SREC || type == ImageType.BOOTLOADER) {
                 imageFile = new SrecData();

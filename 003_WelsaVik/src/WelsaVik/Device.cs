@@ -64,7 +64,7 @@ namespace WelsaVik
         /// so DeviceId, Equals and GetHashCode on such a device dereference null. stringData is not
         /// read here.
         /// </summary>
-        public Device(ulong deviceId, ushort bootVersion, ushort fwVersion, byte[] stringData)
+        public Device(ulong deviceId, ushort bootVersion, ushort fwVersion, byte[] stringData = null)
         {
             if (deviceId != 0)
             {
