@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using WelsaVik;
-using LogIT;
 using System.Linq;
 
 namespace Dorlavio

@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Ports;
 using System.Net;
 using System.Windows.Forms;
-using LogIT;
 using WelsaVik;
 
 namespace Dorlavio

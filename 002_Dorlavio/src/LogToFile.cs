@@ -11,10 +11,10 @@ namespace Dorlavio
     public class LogToFile
     {
         // Store PGN Index variables for log populate
-        private const uint PGN130821_index = 0;
-        private const uint PGN130822_index = 1;
-        private const uint PGN130823_index = 2;
-        private const uint PGN130824_index = 3;
+        private const int PGN130821_index = 0;
+        private const int PGN130822_index = 1;
+        private const int PGN130823_index = 2;
+        private const int PGN130824_index = 3;
 
         // Limitations
         private const uint MAXLINENUMBERSTOLOG = 500000;
@@ -336,7 +336,7 @@ namespace Dorlavio
         /// </summary>
         public void populate_log(uint ID, uint[] PGNdata, 
             bool busData, List<BusDeviceLoggingFilter> busDeviceFilter, 
-            uint sourceAddress, string busDataName)
+            uint sourceAddress, string busDataName = null)
         {
             mutexLock.WaitOne();
 
@@ -353,10 +353,10 @@ namespace Dorlavio
                 {
                     switch (ID)
                     {
-                        case Device.PGN130821:
-                        case Device.PGN130822:
-                        case Device.PGN130823:
-                        case Device.PGN130824:
+                        case CanHandleFastPacket.PGN130821:
+                        case CanHandleFastPacket.PGN130822:
+                        case CanHandleFastPacket.PGN130823:
+                        case CanHandleFastPacket.PGN130824:
                             // Word 0 of a measurement packet is the device timestamp. Channel
                             // values follow from word 1, which is why the loops read PGNdata[i +
                             // 1].
@@ -392,7 +392,7 @@ namespace Dorlavio
                 {
                     // Store in log dependent on what is being logged
                     // Measurement logback case:
-                    case Device.PGN130821:
+                    case CanHandleFastPacket.PGN130821:
 
                         // Row 0 of the setup arrays belongs to this packet type. setup_channelnr
                         // gives the ChannelInfo entry and setup_loggdata gives the column. If the
@@ -441,7 +441,7 @@ namespace Dorlavio
                         break;
 
                     // Measurement logback case:
-                    case Device.PGN130822:
+                    case CanHandleFastPacket.PGN130822:
 
                         for (int i = 0; i < loggerForm.GetPGNLength(PGN130822_index); i++)
                         {
@@ -478,7 +478,7 @@ namespace Dorlavio
                         break;
 
                     // Measurement logback case:
-                    case Device.PGN130823:
+                    case CanHandleFastPacket.PGN130823:
 
                         for (int i = 0; i < loggerForm.GetPGNLength(PGN130823_index); i++)
                         {
@@ -515,7 +515,7 @@ namespace Dorlavio
                         break;
 
                     // Measurement logback case:
-                    case Device.PGN130824:
+                    case CanHandleFastPacket.PGN130824:
 
                         for (int i = 0; i < loggerForm.GetPGNLength(PGN130824_index); i++)
                         {
@@ -643,7 +643,7 @@ namespace Dorlavio
                     uint min_graph_step = 100;
                     switch (ID)
                     {
-                        case Device.PGN130821:
+                        case CanHandleFastPacket.PGN130821:
                             // This throttles plotting per measurement packet type to at most one
                             // refresh every 100 time units. For example, with the last plot at
                             // 1000, a stamp of 1101 plots and a stamp of 1100 does not.
@@ -653,21 +653,21 @@ namespace Dorlavio
                                 updatePlots = true;
                             }
                             break;
-                        case Device.PGN130822:
+                        case CanHandleFastPacket.PGN130822:
                             if (time > pgn130822LastPlotTime + min_graph_step)
                             {
                                 pgn130822LastPlotTime = time;
                                 updatePlots = true;
                             }
                             break;
-                        case Device.PGN130823:
+                        case CanHandleFastPacket.PGN130823:
                             if (time > pgn130823LastPlotTime + min_graph_step)
                             {
                                 pgn130823LastPlotTime = time;
                                 updatePlots = true;
                             }
                             break;
-                        case Device.PGN130824:
+                        case CanHandleFastPacket.PGN130824:
                             if (time > pgn130824LastPlotTime + min_graph_step)
                             {
                                 pgn130824LastPlotTime = time;

@@ -458,8 +458,8 @@ namespace Dorlavio
 
             switch (action)
             {
-                case WhatHappened.newDevice:
-                case WhatHappened.firmwareUpgrade:
+                case WhatHappened.ADDED:
+                case WhatHappened.CHANGED:
                     Device deviceToUpgrade = null;
                     QueuedUpgradeInfo bootloaderUpdate = null;
 
@@ -480,7 +480,7 @@ namespace Dorlavio
                         tryToUpgradeFirmware(deviceToUpgrade, false, true);
                     }
                     break;
-                case WhatHappened.deviceRemoved:
+                case WhatHappened.REMOVED:
                     listDevices.RemoveDeviceNew(device);
                     break;
             }
@@ -816,7 +816,7 @@ namespace Dorlavio
                 try
                 {
                     Bootloader availlableBootloader = _deviceInfo.AvailableBootloader(upgradeDevice);
-                    upgradeForm = new UpgradeForm(upgradeDevice, ImageChoice.Bootloader);
+                    upgradeForm = new UpgradeForm(upgradeDevice, ImageChoice.BOOTLOADER);
                     if (upgradeForm.ShowDialog(this) == DialogResult.OK)
                     {
                         QueuedUpgradeInfo upgradeInfo = new QueuedUpgradeInfo(upgradeDevice.SerialNumber, availlableBootloader.Version);
@@ -954,7 +954,7 @@ namespace Dorlavio
                 {
                     try
                     {
-                        upgradeForm = new UpgradeForm(upgradeDevice, ImageChoice.Firmware);
+                        upgradeForm = new UpgradeForm(upgradeDevice, ImageChoice.FIRMWARE);
                         if (upgradeForm.ShowDialog(this) == DialogResult.OK)
                         {
                             this.TopMost = true;

@@ -1,6 +1,6 @@
 namespace Dorlavio
 {
-    using BusLogger;
+    using global::BusLogger;
     using Newtonsoft.Json;
     using WelsaVik;
     using System;
