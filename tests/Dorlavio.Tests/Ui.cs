@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Dorlavio.Tests
+{
+    /// <summary>
+    /// Runs window code as the program does: on an STA thread that pumps messages, with the
+    /// test answering the dialogs and message boxes it opens.
+    /// </summary>
+    public static class Ui
+    {
+        /// <summary>
+        /// Runs body on a new STA thread and rethrows what it threw.
+        /// </summary>
+        public static void Run(Action body)
+        {
+            Exception error = null;
+            var thread = new Thread(() =>
+            {
+                try { body(); }
+                catch (Exception e) { error = e; }
+                finally
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                        form.Dispose();
+                }
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            thread.Join();
+            if (error != null)
+                throw new Exception("UI thread: " + error.Message, error);
+        }
+
+        /// <summary>
+        /// Pumps messages until the condition holds or timeoutMs passed; returns the condition.
+        /// </summary>
+        public static bool Pump(Func<bool> until, int timeoutMs = 10000)
+        {
+            DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+            while (!until() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return until();
+        }
+
+        /// <summary>
+        /// The open form of type T (or whose type is named typeName), else null.
+        /// </summary>
+        public static T Find<T>(string typeName = null) where T : Form
+        {
+            return Application.OpenForms.Cast<Form>().OfType<T>()
+                .FirstOrDefault(f => f.Visible && (typeName == null || f.GetType().Name == typeName));
+        }
+
+        /// <summary>
+        /// Each time a form of type T (or named typeName) is shown on this thread, answer is
+        /// called with it from the message loop, so modal dialogs and message boxes can be
+        /// answered. Returns
+        /// the timer; dispose it to stop answering.
+        /// </summary>
+        public static System.Windows.Forms.Timer Answer<T>(Action<T> answer, string typeName = null) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            Form last = null;
+            timer.Tick += (s, e) =>
+            {
+                T form = Find<T>(typeName);
+                if (form == null || form == last)
+                    return;
+                last = form;
+                answer(form);
+            };
+            timer.Start();
+            return timer;
+        }
+
+        /// <summary>
+        /// Closes message boxes as they appear, with the given result, and records their texts.
+        /// </summary>
+        public static System.Windows.Forms.Timer AnswerMessageBoxes(DialogResult result, System.Collections.Generic.List<string> texts = null)
+        {
+            return Answer<Form>(box =>
+            {
+                // Mono's message box draws its text, which it keeps in the field msgbox_text.
+                texts?.Add(box.Text + ": " + box.GetType().GetField("msgbox_text",
+                    System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(box));
+                box.DialogResult = result;
+                box.Close();
+            }, "MessageBoxForm");
+        }
+    }
+}
