@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -94,6 +95,44 @@ namespace Dorlavio.Tests
                     return frame;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Sends payload as one fast packet: frame 0 carries the length and 6 bytes, later
+        /// frames 7 bytes each, padded with 0xFF; sequence is the 3-bit message counter.
+        /// </summary>
+        public void SendFastPacket(uint id, byte[] payload, int sequence = 0)
+        {
+            int sent = 0;
+            for (int frame = 0; sent < payload.Length || frame == 0; frame++)
+            {
+                var data = new List<byte> { (byte)((sequence << 5) | frame) };
+                if (frame == 0)
+                    data.Add((byte)payload.Length);
+                while (data.Count < 8)
+                    data.Add(sent < payload.Length ? payload[sent++] : (byte)0xFF);
+                Send(id, true, data.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// The payload of the next fast packet the program sends with this PGN (ID &amp; 0x1FFFF00),
+        /// within timeoutMs, or null.
+        /// </summary>
+        public byte[] ReceiveFastPacket(uint pgn, int timeoutMs = 5000)
+        {
+            Frame first = WaitFor(f => (f.Id & 0x1FFFF00) == pgn && (f.Data[0] & 0x1F) == 0, timeoutMs);
+            if (first == null)
+                return null;
+            var payload = new List<byte>(first.Data.Skip(2));
+            while (payload.Count < first.Data[1])
+            {
+                Frame next = WaitFor(f => f.Id == first.Id, timeoutMs);
+                if (next == null)
+                    return null;
+                payload.AddRange(next.Data.Skip(1));
+            }
+            return payload.Take(first.Data[1]).ToArray();
         }
 
         public void Dispose()
