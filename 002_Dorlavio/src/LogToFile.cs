@@ -681,11 +681,11 @@ namespace Dorlavio
                                 updatePlots = true;
                             break;
                     }
-                    if (updatePlots)
+                    if (updatePlots && linenumber > 0)
                     {
                         // The current row is still being filled here, because linenumber is only
                         // incremented in finally. Passing linenumber - 1 hands the graph the last
-                        // completed row.
+                        // completed row, so nothing is plotted before the first row is complete.
                         loggerGraph.PopulateGraph(loggdata, header_list, linenumber - 1, unit_list);
                     }
                 }

@@ -1312,7 +1312,7 @@ namespace Dorlavio
                                    .OrderByDescending(f => f.LastWriteTime)
                                    .First();
 
-            var tempName = courseFile.ToString();
+            var tempName = courseFile.Name;
             var rgx = new Regex("[']");
             // Apostrophes in the suggested file name are replaced with underscores.
             tempName = rgx.Replace(tempName, "_");
@@ -1333,7 +1333,7 @@ namespace Dorlavio
                     var change_dir_name = s.FileName;
                     string zipFolder = "ZIP_PASSWORD_PLACEHOLDER";
 
-                    var zipToExtract = logPath + "//" + courseFile;
+                    var zipToExtract = logPath + "//" + courseFile.Name;
 
                     var fakezip = new FastZip();
                     fakezip.Password = zipFolder;

@@ -1,9 +1,12 @@
-using System.Collections.Generic;
+using System;
 using System.Windows.Forms;
-using WelsaVik;
 
 namespace Dorlavio
 {
+    /// <summary>
+    /// Asks for the boat name and the purpose of a log. Start sets isStarted and closes; closing
+    /// any other way leaves isStarted false.
+    /// </summary>
     public partial class StartLoggerForm : Form
     {
         public bool isStarted;
@@ -12,6 +15,20 @@ namespace Dorlavio
 
         public StartLoggerForm()
         {
+            InitializeComponent();
+        }
+
+        private void startButton_Click(object sender, EventArgs e)
+        {
+            BoatName = boatNameTextBox.Text;
+            Purpose = purposeTextBox.Text;
+            isStarted = true;
+            Close();
+        }
+
+        private void cancelButton_Click(object sender, EventArgs e)
+        {
+            Close();
         }
     }
 }

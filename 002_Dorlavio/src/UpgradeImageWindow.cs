@@ -1,15 +1,23 @@
-using System.Collections.Generic;
+using System;
 using System.Windows.Forms;
-using WelsaVik;
 
 namespace Dorlavio
 {
+    /// <summary>
+    /// Asks whether to download the newer image file; updateOk tells whether the user said Yes.
+    /// </summary>
     public partial class UpgradeImageWindow : Form
     {
         public bool updateOk;
 
         public UpgradeImageWindow()
         {
+            InitializeComponent();
+        }
+
+        private void yesButton_Click(object sender, EventArgs e)
+        {
+            updateOk = true;
         }
     }
 }

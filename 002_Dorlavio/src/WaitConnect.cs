@@ -1,14 +1,15 @@
-using System.Collections.Generic;
 using System.Windows.Forms;
-using WelsaVik;
 
 namespace Dorlavio
 {
+    /// <summary>
+    /// A "please wait" window for the time a connection is made.
+    /// </summary>
     public partial class WaitConnect : Form
     {
-
         public WaitConnect()
         {
+            InitializeComponent();
         }
     }
 }

@@ -103,6 +103,16 @@ namespace Dorlavio.Tests
         /// </summary>
         public void SendFastPacket(uint id, byte[] payload, int sequence = 0)
         {
+            foreach (byte[] data in FastPacketFrames(payload, sequence))
+                Send(id, true, data);
+        }
+
+        /// <summary>
+        /// The 8-byte frames of one fast packet, as SendFastPacket sends them.
+        /// </summary>
+        public static List<byte[]> FastPacketFrames(byte[] payload, int sequence = 0)
+        {
+            var frames = new List<byte[]>();
             int sent = 0;
             for (int frame = 0; sent < payload.Length || frame == 0; frame++)
             {
@@ -111,8 +121,9 @@ namespace Dorlavio.Tests
                     data.Add((byte)payload.Length);
                 while (data.Count < 8)
                     data.Add(sent < payload.Length ? payload[sent++] : (byte)0xFF);
-                Send(id, true, data.ToArray());
+                frames.Add(data.ToArray());
             }
+            return frames;
         }
 
         /// <summary>

@@ -80,6 +80,27 @@ namespace Dorlavio.Tests
         }
 
         /// <summary>
+        /// Answers the next file dialog with path, typed into its file name box, and Open.
+        /// </summary>
+        public static System.Windows.Forms.Timer AnswerFileDialog(string path)
+        {
+            return Answer<Form>(dialog =>
+            {
+                dialog.Controls.Cast<Control>().OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.Text == "").Text = path;
+                dialog.Controls.Cast<Control>().OfType<Button>().First(b => b.Text == "Open").PerformClick();
+            }, "DialogForm");
+        }
+
+        /// <summary>
+        /// A private field of the program's object, such as a form's control.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public
+                | System.Reflection.BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
         /// Closes message boxes as they appear, with the given result, and records their texts.
         /// </summary>
         public static System.Windows.Forms.Timer AnswerMessageBoxes(DialogResult result, System.Collections.Generic.List<string> texts = null)

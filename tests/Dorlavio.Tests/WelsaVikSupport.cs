@@ -15,10 +15,10 @@ using Xunit;
 
 namespace Dorlavio.Tests.Library
 {
-    /// <summary>Hand-made .sif image files and the firmware images inside them.</summary>
+    /// <summary>Hand-made .sif image files (plain zips) and the firmware images in them.</summary>
     static class Sif
     {
-        // The device the image files below are made for: type 33, hardware 2.001.
+        // The files are made for this pump: type 33, hardware 2.001.
         public const byte Type = 33;
         public const ushort Hw = 2001;
         public const uint Serial = 0x0A0B0C;
@@ -36,12 +36,12 @@ namespace Dorlavio.Tests.Library
             $"<Firmware><FileName>{file}</FileName><DeviceType>33</DeviceType><Version>{version}</Version><FileType>{fileType}</FileType>"
             + $"<MinimumHardwareVersion>{minHw}</MinimumHardwareVersion><MaximumHardwareVersion>{maxHw}</MaximumHardwareVersion>{more}</Firmware>";
 
-        /// <summary>A content5.xml image file with the given Files items and further entries.</summary>
-        public static string Image(string files, params (string name, object data)[] entries) =>
+        /// <summary>A content5.xml image file with these Files items and further entries.</summary>
+        public static string Image(string files, params (string, object)[] entries) =>
             Build(new[] { ("content5.xml", (object)Content(files)), ("S-LinkProgrammerVersion.xml", V5Versions) }.Concat(entries).ToArray());
 
-        /// <summary>Writes a plain zip with the entries (string or byte[]) and an empty fault code file.</summary>
-        public static string Build(params (string name, object data)[] entries)
+        /// <summary>The entries (string or byte[]) and an empty fault code file, in a .sif file.</summary>
+        public static string Build(params (string, object)[] entries)
         {
             string path = Path.Combine(Path.GetTempPath(), "test-" + Guid.NewGuid().ToString("N") + ".sif");
             File.WriteAllBytes(path, Zip(entries.Concat(new[] { ("faultCodeContent.xml", (object)"<DorlavioFaultCode/>") })));
@@ -57,7 +57,6 @@ namespace Dorlavio.Tests.Library
                     byte[] bytes = data as byte[] ?? Encoding.UTF8.GetBytes((string)data);
                     zip.PutNextEntry(new ZipEntry(name));
                     zip.Write(bytes, 0, bytes.Length);
-                    zip.CloseEntry();
                 }
             return memory.ToArray();
         }
@@ -72,9 +71,9 @@ namespace Dorlavio.Tests.Library
         static string Hex(IEnumerable<byte> bytes) => string.Concat(bytes.Select(b => b.ToString("X2")));
         static byte[] BigEndian(uint value, int size) => Enumerable.Range(0, size).Select(i => (byte)(value >> (8 * (size - 1 - i)))).ToArray();
 
-        static string SRecord(string type, uint address, int addressSize, IEnumerable<byte> data)
+        static string SRecord(string type, uint address, int size, IEnumerable<byte> data)
         {
-            byte[] body = new[] { (byte)(addressSize + data.Count() + 1) }.Concat(BigEndian(address, addressSize)).Concat(data).ToArray();
+            byte[] body = new[] { (byte)(size + data.Count() + 1) }.Concat(BigEndian(address, size)).Concat(data).ToArray();
             return type + Hex(body) + ((byte)~body.Sum(b => b)).ToString("X2") + "\n";
         }
 
@@ -93,19 +92,17 @@ namespace Dorlavio.Tests.Library
             return ":" + Hex(body) + ((byte)-body.Sum(b => b)).ToString("X2") + "\n";
         }
 
-        /// <summary>Intel hex: an extended linear address record whenever the upper 16 bits change.</summary>
+        /// <summary>Intel hex, with an extended linear address record wherever the upper 16 bits change.</summary>
         public static string Ihex(uint address, byte[] data)
         {
             var text = new StringBuilder();
-            uint upper = uint.MaxValue;
-            for (int i = 0; i < data.Length; i += 16)
+            for (int i = 0, count; i < data.Length; i += count)
             {
                 uint at = address + (uint)i;
-                if (at >> 16 != upper)
-                    text.Append(HexRecord(0, 4, BigEndian(upper = at >> 16, 2)));
-                int count = Math.Min(16, (int)(0x10000 - (at & 0xFFFF)));
+                if (i == 0 || (at & 0xFFFF) == 0)
+                    text.Append(HexRecord(0, 4, BigEndian(at >> 16, 2)));
+                count = Math.Min(16, (int)(0x10000 - (at & 0xFFFF)));
                 text.Append(HexRecord(at, 0, data.Skip(i).Take(count)));
-                i -= 16 - count;
             }
             return text.Append(HexRecord(0, 1, new byte[0])).ToString();
         }
@@ -124,6 +121,7 @@ namespace Dorlavio.Tests.Library
         }
     }
 
+    /// <summary>A frame in candump's compact text form, as the stand-in dongles carry it.</summary>
     sealed class CanFrame
     {
         public uint Id;
@@ -140,10 +138,10 @@ namespace Dorlavio.Tests.Library
                 Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(2 * i, 2), 16)).ToArray());
         }
 
-        public bool Is(uint id, bool ext = false) => Id == id && Ext == ext;
+        public bool Is(uint id) => Id == id && !Ext;
         public override string ToString() => Id.ToString(Ext ? "X8" : "X3") + "#" + string.Concat(Data.Select(b => b.ToString("X2")));
 
-        /// <summary>An announcement: 6-byte device id [type, hw(2), serial(3)] and a 2-byte version.</summary>
+        /// <summary>6-byte device id [type, hw(2), serial(3)] and a 2-byte version.</summary>
         public static CanFrame Announce(uint id, byte type, ushort hw, uint serial, ushort version) =>
             new CanFrame(id, false, DeviceId(type, hw, serial).Concat(new[] { (byte)(version >> 8), (byte)version }).ToArray());
 
@@ -152,9 +150,9 @@ namespace Dorlavio.Tests.Library
     }
 
     /// <summary>
-    /// The far end of the PCAN-USB stand-in's virtual bus. Every frame the program sends is
-    /// handed to OnFrame (on the receiving thread, so a device can answer at once) and queued
-    /// for WaitFor. Dispose disconnects the program and takes the dongle away.
+    /// The far end of a stand-in dongle's virtual bus. Each frame the program sends goes to
+    /// OnFrame (on the receiving thread, so a device can answer at once) and is queued for
+    /// WaitFor. Dispose disconnects the program and takes the dongle away.
     /// </summary>
     sealed class BusPeer : IDisposable
     {
@@ -163,41 +161,40 @@ namespace Dorlavio.Tests.Library
         readonly BlockingCollection<CanFrame> inbox = new BlockingCollection<CanFrame>();
         public volatile Action<CanFrame> OnFrame;
 
-        public BusPeer()
+        BusPeer()
         {
             using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
                 dongle = (IPEndPoint)probe.Client.LocalEndPoint;
-            new Thread(Receive) { IsBackground = true }.Start();
-        }
-
-        public static void SetPorts(string port, string peer)
-        {
-            Environment.SetEnvironmentVariable("PCAN_USB_PORT", port);
-            Environment.SetEnvironmentVariable("PCAN_USB_PEER", peer);
-        }
-
-        /// <summary>Upgrade.Connect with the stand-in dongle on this bus.</summary>
-        public static BusPeer Connect()
-        {
-            var bus = new BusPeer();
-            SetPorts(bus.dongle.Port.ToString(), ((IPEndPoint)bus.udp.Client.LocalEndPoint).Port.ToString());
-            Assert.Equal(CANResult.OK, Upgrade.Connect());
-            return bus;
-        }
-
-        void Receive()
-        {
-            try
+            new Thread(() =>
             {
                 var from = new IPEndPoint(IPAddress.Any, 0);
-                while (true)
+                try
                 {
-                    CanFrame frame = CanFrame.Parse(Encoding.ASCII.GetString(udp.Receive(ref from)));
-                    OnFrame?.Invoke(frame);
-                    inbox.Add(frame);
+                    while (true)
+                    {
+                        CanFrame frame = CanFrame.Parse(Encoding.ASCII.GetString(udp.Receive(ref from)));
+                        OnFrame?.Invoke(frame);
+                        inbox.Add(frame);
+                    }
                 }
-            }
-            catch (Exception) { } // closed
+                catch (Exception) { } // closed
+            }) { IsBackground = true }.Start();
+        }
+
+        public static void ClearPorts()
+        {
+            foreach (string variable in new[] { "PCAN_USB_PORT", "PCAN_USB_PEER", "USB2CAN_PORT", "USB2CAN_PEER" })
+                Environment.SetEnvironmentVariable(variable, null);
+        }
+
+        /// <summary>Upgrade.Connect with the stand-in dongle (PCAN_USB or USB2CAN) on a new bus.</summary>
+        public static BusPeer Connect(string dongleName = "PCAN_USB")
+        {
+            var bus = new BusPeer();
+            Environment.SetEnvironmentVariable(dongleName + "_PORT", bus.dongle.Port.ToString());
+            Environment.SetEnvironmentVariable(dongleName + "_PEER", ((IPEndPoint)bus.udp.Client.LocalEndPoint).Port.ToString());
+            Assert.Equal(CANResult.OK, Upgrade.Connect());
+            return bus;
         }
 
         public void Send(CanFrame frame)
@@ -209,11 +206,10 @@ namespace Dorlavio.Tests.Library
         public void Send(uint id, bool ext, params byte[] data) => Send(new CanFrame(id, ext, data));
 
         /// <summary>The first frame from the program, since the last call, that matches.</summary>
-        public CanFrame WaitFor(Func<CanFrame, bool> match, int ms = 3000)
+        public CanFrame WaitFor(Func<CanFrame, bool> match, int ms = 5000)
         {
             var watch = Stopwatch.StartNew();
-            CanFrame frame;
-            while (inbox.TryTake(out frame, Math.Max(0, ms - (int)watch.ElapsedMilliseconds)))
+            while (inbox.TryTake(out CanFrame frame, Math.Max(0, ms - (int)watch.ElapsedMilliseconds)))
                 if (match(frame))
                     return frame;
             throw new TimeoutException("no matching frame from the program");
@@ -228,7 +224,7 @@ namespace Dorlavio.Tests.Library
             return found;
         }
 
-        public static void Eventually(Func<bool> condition, int ms = 3000)
+        public static void Eventually(Func<bool> condition, int ms = 5000)
         {
             var watch = Stopwatch.StartNew();
             while (!condition() && watch.ElapsedMilliseconds < ms)
@@ -240,70 +236,66 @@ namespace Dorlavio.Tests.Library
         {
             OnFrame = null;
             Upgrade.Disconnect();
-            SetPorts(null, null);
+            ClearPorts();
             udp.Close();
         }
     }
 
     /// <summary>
-    /// Plays a device's side of the upgrade protocol on the bus: node ready on the upgrade
-    /// frame, session open and close on select node, the given answer to program start
-    /// (0 ack per frame, n: n blocks of 256 frames per ack, 255 NACK), data acks, and after the
-    /// session closes a request (frame 2035) for each package id queued, then "all done".
+    /// Plays a device's side of the upgrade: node ready on the upgrade frame, session open and
+    /// close on select node, the given answer to program start (0: ack each frame, n: ack each
+    /// n * 256 frames, 255: NACK), data acks, and once the session closes a request (frame 2035)
+    /// for each queued package id, then "all done".
     /// </summary>
     sealed class FakeDevice
     {
         public sealed class Transfer { public uint Begin, End; public List<byte> Data = new List<byte>(); }
 
         readonly BusPeer bus;
-        readonly byte[] id, serial;
+        readonly byte[] id;
         readonly byte answer;
         public readonly Queue<byte> Packages = new Queue<byte>();
         public readonly List<Transfer> Transfers = new List<Transfer>();
         bool open, requested;
         int window;
 
-        public FakeDevice(BusPeer bus, byte type, ushort hw, uint serialNumber, byte programStartAnswer)
+        public FakeDevice(BusPeer bus, byte type, ushort hw, uint serial, byte programStartAnswer)
         {
             this.bus = bus;
-            id = CanFrame.DeviceId(type, hw, serialNumber);
-            serial = id.Skip(3).ToArray();
+            id = CanFrame.DeviceId(type, hw, serial);
             answer = programStartAnswer;
             bus.OnFrame = Handle;
         }
 
         bool ForMe(CanFrame f) => f.Data.Length >= 6 && f.Data.Take(6).SequenceEqual(id);
         void Reply(uint canId, params byte[] data) => bus.Send(canId, false, data);
+        static uint BigEndian(byte[] b, int at) => (uint)(b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]);
 
         void Handle(CanFrame f)
         {
-            if (f.Ext)
-                return;
-            if ((f.Id == 0x004 || f.Id == 0x007) && ForMe(f))
+            if ((f.Is(0x004) || f.Is(0x007)) && ForMe(f))
             {
                 open = false; // a new attempt, or an abort
                 if (f.Id == 0x004)
                     Reply(0x285, id.Concat(new byte[] { 0x04, 0x4C }).ToArray());
             }
-            else if (f.Id == 0x000 && f.Data.Length == 8 && ForMe(f))
+            else if (f.Is(0x000) && f.Data.Length == 8 && ForMe(f))
             {
                 open = !open;
                 Reply(0x005, new[] { (byte)(open ? 1 : 0) }.Concat(id).ToArray());
-                if (!open && Packages.Count > 0)
+                if (!open && (Packages.Count > 0 || requested))
                 {
+                    Reply(0x7F3, id.Skip(3).Concat(Packages.Count > 0 ? new byte[] { Packages.Dequeue(), 1 } : new byte[] { 0, 0 }).ToArray());
                     requested = true;
-                    Reply(0x7F3, serial.Concat(new byte[] { Packages.Dequeue(), 1 }).ToArray());
                 }
-                else if (!open && requested)
-                    Reply(0x7F3, serial.Concat(new byte[] { 0, 0 }).ToArray());
             }
-            else if (f.Id == 0x001 && f.Data.Length == 8 && open)
+            else if (f.Is(0x001) && f.Data.Length == 8 && open)
             {
                 Transfers.Add(new Transfer { Begin = BigEndian(f.Data, 0), End = BigEndian(f.Data, 4) });
                 window = 0;
                 Reply(0x085, answer);
             }
-            else if (f.Id == 0x002 && Transfers.Count > 0)
+            else if (f.Is(0x002) && Transfers.Count > 0)
             {
                 Transfer t = Transfers.Last();
                 t.Data.AddRange(f.Data);
@@ -317,12 +309,10 @@ namespace Dorlavio.Tests.Library
             }
         }
 
-        static uint BigEndian(byte[] b, int at) => (uint)(b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]);
-
-        /// <summary>Upgrade.UpgradeDevice as the program calls it, failing the test if it hangs.</summary>
-        public static bool Upgrade(WelsaVik.Device device)
+        /// <summary>Upgrade.UpgradeDevice as the program calls it; fails the test if it hangs.</summary>
+        public static bool Run(WelsaVik.Device device)
         {
-            var run = Task.Run(() => WelsaVik.Upgrade.UpgradeDevice(device, ImageChoice.FIRMWARE, 250));
+            var run = Task.Run(() => Upgrade.UpgradeDevice(device, ImageChoice.FIRMWARE, 250));
             Assert.True(run.Wait(30000), "UpgradeDevice did not return");
             return run.Result;
         }

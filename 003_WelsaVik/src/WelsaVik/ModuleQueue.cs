@@ -5,7 +5,8 @@ namespace WelsaVik
 {
     /// <summary>
     /// The queues a module reads bus frames from: MessageSorter puts each frame whose PGN
-    /// (ID &amp; 0x1FFFF00) is in a filter list into the queue of that list.
+    /// (ID &amp; 0x1FFFF00) is in a filter list into the queue of that list. A null single-packet
+    /// filter takes every frame.
     /// </summary>
     public class ModuleQueue
     {
@@ -45,7 +46,7 @@ namespace WelsaVik
         internal void Offer(TCLightMsg msg)
         {
             uint pgn = msg.ID & 0x1FFFF00;
-            if (PGNFilterSinglePacket.Contains(pgn))
+            if (PGNFilterSinglePacket == null || PGNFilterSinglePacket.Contains(pgn))
                 SinglePacketQueue.Enqueue(msg);
             if (PGNFilterFastPacket.Contains(pgn))
                 FastpacketDataQueue.Enqueue(msg);

@@ -40,6 +40,9 @@ namespace WelsaVik
         {
             try
             {
+                // The logs' callers cut the name from a listed "...//Logs//name" path with its
+                // leading separator still on.
+                fileName = Path.GetFileName(fileName);
                 using (SftpClient client = new SftpClient(SftpHost, SftpPort, SftpUser, SftpPassword))
                 {
                     client.ConnectionInfo.Timeout = TimeSpan.FromSeconds(10);

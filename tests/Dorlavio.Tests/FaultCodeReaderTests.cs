@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using ICSharpCode.SharpZipLib.Zip;
+using WelsaVik;
+using Xunit;
+
+namespace Dorlavio.Tests
+{
+    // The Fault Code Reader window as MainForm opens it, reading a device the test plays on the
+    // CAN stand-in: fault banks over PGN 130825, counters over PGN 130819.
+    public class FaultCodeReaderTests
+    {
+        const uint Serial = 0x012345;
+        const uint PGN130825 = 0x1FF0900;
+
+        static readonly string FaultCodes = Path.Combine(Directory.GetParent(Application.LocalUserAppDataPath).ToString(), "Fault Codes");
+
+        static FaultCodeStructBank0 Field0(string type, string name, string designation) =>
+            new FaultCodeStructBank0 { var_type = type, var_name = name, designation = designation };
+
+        static FaultCodeStructBank1 Field1(string type, string name, string designation) =>
+            new FaultCodeStructBank1 { var_type = type, var_name = name, designation = designation };
+
+        // Layouts for firmware 1.000, 1.100 and 2.000; the device runs 1.105, so 1.100 applies.
+        static FaultCodeDeviceInfo Info() => new FaultCodeDeviceInfo
+        {
+            type = 33,
+            name = "Thruster",
+            FwVersionItem = new List<FwVersionStruct>
+            {
+                new FwVersionStruct { fw_version = 1000, FaultCodeBank0 = new List<FaultCodeStructBank0> { Field0("uint8", "code", "FaultCode") } },
+                new FwVersionStruct
+                {
+                    fw_version = 1100,
+                    FaultCodeBank0 = new List<FaultCodeStructBank0> { Field0("uint16", "code", "FaultCode"), Field0("uint8", "instance", "FaultInstance"),
+                                                                      Field0("uint8", "condition", "FaultCondition"), Field0("uint32", "hours", "Operating hours") },
+                    FaultCodeBank1 = new List<FaultCodeStructBank1> { Field1("uint16", "code", "FaultCode"), Field1("int16", "temperature", "Temperature") },
+                },
+                new FwVersionStruct { fw_version = 2000, FaultCodeBank0 = new List<FaultCodeStructBank0> { Field0("uint32", "code", "FaultCode") } },
+            },
+            CounterRegister = new List<CounterRegister>
+            {
+                new CounterRegister { var_type = "uint32", register_number = 300, register_name = "Starts", designation = "count" },
+                new CounterRegister { var_type = "uint32", register_number = 301, register_name = "Trips", designation = "count" },
+            },
+        };
+
+        static FaultCodeReader Open() => new FaultCodeReader(Info(),
+            new List<FaultCodeInfo> { new FaultCodeInfo { number = 12, text = "Overheat" }, new FaultCodeInfo { number = 7, text = "Low voltage" } },
+            new List<FaultInstanceInfo> { new FaultInstanceInfo { number = 1, text = "Bow" } },
+            new List<FaultConditionInfo> { new FaultConditionInfo { number = 2, text = "Active" } },
+            new WelsaVik.Device(33, Serial, 2000, 1000, 1105), new DorlavioUserProfileInfo(), new List<WelsaVik.Device>(), null);
+
+        static string[][] Rows(Form form, string listView) =>
+            ((ListView)form.Controls.Find(listView, true).Single()).Items.Cast<ListViewItem>()
+                .Select(item => item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
+
+        static string[] SavedZips() => Directory.Exists(FaultCodes) ? Directory.GetFiles(FaultCodes, "*.zip") : new string[0];
+
+        // Answers 130825 requests for Serial from the frames the register peer passes on: an ACK
+        // with the entry's fields, or a NACK after the last entry of a bank.
+        static void AnswerFaults(CanPeer peer, RegisterPeer registers, Dictionary<(int bank, int entry), byte[]> entries, CancellationToken stop)
+        {
+            new Thread(() =>
+            {
+                while (!stop.IsCancellationRequested)
+                {
+                    if (!registers.Other.TryTake(out Frame f, 100) || (f.Id & 0x1FFFF00) != PGN130825 || (f.Data[0] & 0x1F) != 0)
+                        continue;
+                    byte[] p = f.Data.Skip(2).ToArray();
+                    if ((p[0] | p[1] << 8 | (p[2] & 0x1F) << 16) != Serial)
+                        continue;
+                    int bank = p[3] >> 4, entry = p[4] | p[5] << 8;
+                    bool found = entries.TryGetValue((bank, entry), out byte[] fields);
+                    byte[] header = { p[0], p[1], p[2], (byte)((found ? 1 : 3) | bank << 4), p[4], p[5] };
+                    peer.SendFastPacket(0x09FF0923, header.Concat(found ? fields : new byte[0]).ToArray());
+                }
+            }) { IsBackground = true }.Start();
+        }
+
+        [Fact]
+        public void ReadsBothBanksAndCountersAndSavesThemForUpload()
+        {
+            string[] before = SavedZips();
+            using (var peer = new CanPeer())
+            using (var registers = new RegisterPeer(peer, Serial))
+            using (var stop = new CancellationTokenSource())
+            {
+                registers.Registers[300] = 17;
+                registers.Nack.Add(301);
+                AnswerFaults(peer, registers, new Dictionary<(int, int), byte[]>
+                {
+                    [(0, 0)] = new byte[] { 12, 0, 1, 2, 0x10, 0x0E, 0, 0 },   // code 12, instance 1, condition 2, 3600 hours
+                    [(1, 0)] = new byte[] { 7, 0, 0xFB, 0xFF },                 // code 7, -5
+                }, stop.Token);
+                Assert.Equal(CANResult.OK, Upgrade.Connect());
+                try
+                {
+                    Ui.Run(() =>
+                    {
+                        FaultCodeReader form = Open();
+                        form.Show();
+                        Assert.True(Ui.Pump(() => Rows(form, "counterListView").Length == 2));
+                        Assert.Equal(new[] { new[] { "0", "Overheat (12)", "Bow (1)", "Active (2)", "3600" } }, Rows(form, "bank0ListView"));
+                        Assert.Equal(new[] { new[] { "0", "Low voltage (7)", "-5" } }, Rows(form, "bank1ListView"));
+                        Assert.Equal(new[] { new[] { "300", "Starts", "17", "count" }, new[] { "301", "Trips", "Not available", "count" } },
+                                     Rows(form, "counterListView"));
+                    });
+                }
+                finally
+                {
+                    stop.Cancel();
+                    Upgrade.Disconnect();
+                }
+            }
+
+            string zip = Assert.Single(SavedZips().Except(before));
+            try
+            {
+                Assert.Matches(@"^Thruster_SN74565_.*_faultcodes\.zip$", Path.GetFileName(zip));
+                using (var file = new ZipFile(zip) { Password = "ZIP_PASSWORD_PLACEHOLDER" })
+                {
+                    ZipEntry report = file.Cast<ZipEntry>().Single(e => e.Name.EndsWith(".txt"));
+                    string text = new StreamReader(file.GetInputStream(report)).ReadToEnd();
+                    Assert.Contains("Entry 0: code: Overheat (12), instance: Bow (1), condition: Active (2), hours: 3600", text);
+                    Assert.Contains("Entry 0: code: Low voltage (7), temperature: -5", text);
+                    Assert.Contains("300, Starts: 17 count", text);
+                    Assert.NotNull(file.GetEntry("S-link devices.json"));
+                }
+            }
+            finally
+            {
+                File.Delete(zip);
+            }
+        }
+
+        [Fact]
+        public void SilentDeviceEndsTheReadWithAMessage()
+        {
+            string[] before = SavedZips();
+            var texts = new List<string>();
+            using (new CanPeer())
+            {
+                Assert.Equal(CANResult.OK, Upgrade.Connect());
+                try
+                {
+                    Ui.Run(() =>
+                    {
+                        using (Ui.AnswerMessageBoxes(DialogResult.OK, texts))
+                        {
+                            Open().Show();
+                            Assert.True(Ui.Pump(() => texts.Count > 0));
+                        }
+                    });
+                }
+                finally
+                {
+                    Upgrade.Disconnect();
+                }
+            }
+            Assert.Contains("did not answer", Assert.Single(texts));
+            Assert.Empty(SavedZips().Except(before));
+        }
+    }
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using WelsaVik;
+using Xunit;
+
+namespace Dorlavio.Tests
+{
+    /// <summary>
+    /// The main window as Program.Main starts it, with the stand-in update server
+    /// (stubs/server) and the CAN stand-in, its jobs started from its own buttons and menus.
+    /// </summary>
+    public class MainFormTests
+    {
+        public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
+        static readonly string Data = Directory.GetParent(Application.LocalUserAppDataPath).ToString();
+        const string Www = "/tmp/dorlavio-www";
+        static readonly uint Serial = 0x012345;
+
+        public static void StartUpdateServer()
+        {
+            var start = new ProcessStartInfo("bash", Path.Combine(Repo, "stubs/server/start-update-server.sh")) { UseShellExecute = false };
+            start.EnvironmentVariables["DORLAVIO_WWW"] = Www;
+            using (Process process = Process.Start(start))
+                process.WaitForExit();
+        }
+
+        /// <summary>
+        /// Starts the program with no image file or profile of its own and the given image version
+        /// seen last, answers the newer-image question with acceptNewImage, and runs body once
+        /// the start-up downloads are done.
+        /// </summary>
+        static void WithMainForm(Action<MainForm, CanPeer> body, string versionSeen = "0", bool acceptNewImage = true, List<string> messages = null)
+        {
+            StartUpdateServer();
+            foreach (string file in new[] { "Dorlavio.sif", "u.def" })
+                File.Delete(Path.Combine(Data, file));
+            Registry.CurrentUser.CreateSubKey("Dorlavio keys").SetValue("version", versionSeen);
+            using (var peer = new CanPeer())
+            {
+                try
+                {
+                    Ui.Run(() =>
+                    {
+                        using (Ui.AnswerMessageBoxes(DialogResult.OK, messages))
+                        using (Ui.Answer<UpgradeImageWindow>(w => { w.updateOk = acceptNewImage; w.Close(); }))
+                        {
+                            var form = new MainForm();
+                            Assert.True(Ui.Pump(() => Ui.Field<BackgroundWorker>(form, "download_worker").IsBusy == false
+                                && Ui.Field<ToolStripButton>(form, "downloadToolStripButton").Enabled, 20000));
+                            if (acceptNewImage)
+                                Assert.True(Ui.Pump(() => ImageStatus(form) == "Image File Loaded.", 20000), ImageStatus(form));
+                            body(form, peer);
+                        }
+                    });
+                }
+                finally
+                {
+                    Upgrade.Disconnect();
+                }
+            }
+        }
+
+        static string ImageStatus(MainForm form)
+        {
+            return Ui.Field<ToolStripStatusLabel>(form, "imageStatusLabel").Text;
+        }
+
+        static void Click(MainForm form, string item)
+        {
+            Ui.Field<ToolStripItem>(form, item).PerformClick();
+        }
+
+        static void Announce(CanPeer peer, byte type, ushort firmware)
+        {
+            peer.Send(3 << 7, false, type, 0, 1, (byte)(Serial >> 16), (byte)(Serial >> 8), (byte)Serial, (byte)(firmware >> 8), (byte)firmware);
+        }
+
+        static DevicesView Devices(MainForm form)
+        {
+            return Ui.Field<DevicesView>(form, "listDevices");
+        }
+
+        [Fact]
+        public void StartFetchesImageFileAndUserProfile()
+        {
+            WithMainForm((form, peer) =>
+            {
+                Assert.True(File.Exists(Path.Combine(Data, "Dorlavio.sif")));
+                Assert.True(File.Exists(Path.Combine(Data, "u.def")));
+                Assert.Equal("Sample Thruster Controller", Upgrade.GetDeviceInfo().DeviceName(new Device(16, Serial, 1, 1001, 1002)));
+                Assert.NotNull(Ui.Field<DorlavioUserProfileInfo>(form, "_userProfileInfo"));
+            });
+        }
+
+        [Fact]
+        public void CheckForUpdatesDownloadsANewerImageFile()
+        {
+            File.WriteAllText(Path.Combine(Www, "imageVersion.xml"), "<DorlavioImageVersion Version=\"2\" />");
+            WithMainForm((form, peer) =>
+            {
+                File.WriteAllText(Path.Combine(Www, "imageVersion.xml"), "<DorlavioImageVersion Version=\"3\" />");
+                bool asked = false;
+                using (Ui.Answer<UpgradeImageWindow>(w => { asked = true; w.updateOk = true; w.Close(); }))
+                {
+                    Click(form, "downloadToolStripButton");
+                    Assert.True(Ui.Pump(() => asked && ImageStatus(form) == "Image File Loaded.", 20000));
+                }
+                Assert.True(File.Exists(Path.Combine(Data, "Dorlavio.sif")));
+                Assert.Equal("3", Registry.CurrentUser.CreateSubKey("Dorlavio keys").GetValue("version"));
+            }, versionSeen: "2", acceptNewImage: false);
+        }
+
+        [Fact]
+        public void OpenSifFileLoadsTheChosenFile()
+        {
+            string sif = TestFiles.WriteZip("Chosen.sif", new Dictionary<string, object>
+            {
+                ["content4.xml"] = "<Dorlavio xmlns=\"dorlavio-2.0\"><SlinkProgrammer><RequiredVersion>1.0</RequiredVersion>"
+                    + "<AvailableVersion>1.0</AvailableVersion><DownloadLink>http://localhost:8090/setup.zip</DownloadLink></SlinkProgrammer>"
+                    + "<Devices><DeviceInfo><Type>16</Type><Name>Chosen Name</Name><Description>d</Description></DeviceInfo></Devices><Files/></Dorlavio>",
+            });
+            WithMainForm((form, peer) =>
+            {
+                using (Ui.AnswerFileDialog(sif))
+                {
+                    Click(form, "openToolStripButton");
+                    Assert.True(Ui.Pump(() => Upgrade.GetDeviceInfo().DeviceName(new Device(16, Serial, 1, 1, 1)) == "Chosen Name"));
+                }
+            });
+        }
+
+        [Fact]
+        public void ConnectAndDisconnect()
+        {
+            WithMainForm((form, peer) =>
+            {
+                var status = Ui.Field<ToolStripStatusLabel>(form, "connectionStatusLabel");
+                Assert.StartsWith("Connected to PCAN", status.Text);
+                Click(form, "connectToolStripButton");
+                Assert.Equal("Disconnected", status.Text);
+                Click(form, "connectToolStripButton");
+                Assert.StartsWith("Connected to PCAN", status.Text);
+                Assert.NotNull(peer.WaitFor(f => f.Id == SLink.ID_SEARCH_NETWORK && !f.Extended));
+            }, acceptNewImage: false);
+        }
+
+        [Fact]
+        public void AnnouncedDeviceIsListedWithItsAvailableFirmware()
+        {
+            WithMainForm((form, peer) =>
+            {
+                Announce(peer, 16, 1002);
+                Assert.True(Ui.Pump(() => Devices(form).Items.Count == 1 && Devices(form).Items[0].SubItems[7].Text == "1.003"),
+                    string.Join("|", Devices(form).Items.Cast<ListViewItem>().SelectMany(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>()).Select(s => s.Text)));
+                Assert.Equal("Sample Thruster Controller", Devices(form).Items[0].SubItems[3].Text);
+            });
+        }
+
+        [Fact]
+        public void EnterUserKeyShowsTheUserOfASampleKey()
+        {
+            WithMainForm((form, peer) =>
+            {
+                using (Ui.Answer<EnterUserKeyForm>(f =>
+                {
+                    Ui.Field<TextBox>(f, "keyTextBox").Text = "SAMPLE-SERVICE-KEY";
+                    Ui.Field<Button>(f, "okButton").PerformClick();
+                }))
+                {
+                    Click(form, "enterUserKeyToolStripMenuItem");
+                }
+                Assert.Equal("Sample Technician : Sample Boatyard.", Ui.Field<Label>(form, "userLabel").Text);
+            }, acceptNewImage: false);
+        }
+
+        [Fact]
+        public void SpecialPurposeFirmwareIsPutInPlaceAndResetRestoresIt()
+        {
+            WithMainForm((form, peer) =>
+            {
+                Announce(peer, 16, 1002);
+                Assert.True(Ui.Pump(() => Devices(form).Items.Count == 1));
+                Devices(form).Items[0].Selected = true;
+                Device device = Devices(form).GetSelectedDevice();
+                Click(form, "firmwarePickerToolStripMenuItem");
+                var picker = Ui.Find<FirmwarePickerForm>();
+                Ui.Field<ListBox>(picker, "firmwareListBox").SelectedIndex = 0;
+                Ui.Field<Button>(picker, "selectButton").PerformClick();
+                Assert.Equal("1.009", Upgrade.GetDeviceInfo().AvailableFirmware(device).Version.ToString());
+                Assert.True(Ui.Field<Panel>(form, "CustomFirmwareWarningPanel").Visible);
+                Ui.Field<Button>(form, "button1").PerformClick();
+                Assert.Equal("1.003", Upgrade.GetDeviceInfo().AvailableFirmware(device).Version.ToString());
+                Assert.False(Ui.Field<Panel>(form, "CustomFirmwareWarningPanel").Visible);
+            });
+        }
+    }
+}
