@@ -585,21 +585,22 @@ namespace Dorlavio
                 }
                 // lastAverageArray starts at -1 per channel, so the first real average differs
                 // from it and gets written. After that the list is only touched when the value
-                // changes. Invoke blocks this thread until the UI thread has set the text.
+                // changes. The text is posted to the UI thread without waiting: the logger thread
+                // runs this holding the log's lock, which the UI thread takes to stop the log.
                 if (lastAverageArray[(index - 1)] != average)
                 {                                                                                                                               //Only update if smaple new value
                     lastAverageArray[(index - 1)] = average;
                     int averageInt = (int)average;
                     if (average == averageInt)
                     {                                                                                                                           //Integers update        
-                        this.Invoke((MethodInvoker)(() => valueListView.Items[index - 1].SubItems[1].Text = average.ToString()));
+                        this.BeginInvoke(new Action<string>(text => valueListView.Items[index - 1].SubItems[1].Text = text), average.ToString());
                     }
                     else
                     {                                                                                                                           //Float num update 
                         // Fractions are rounded to 5 decimals and trailing zeros are trimmed, so
                         // 1.25 shows as "1.25". Whole numbers take the plain ToString above.
                         average = Convert.ToSingle(Math.Round((Convert.ToDouble(average)), 5));
-                        this.Invoke((MethodInvoker)(() => valueListView.Items[index - 1].SubItems[1].Text = average.ToString("F5").TrimEnd("0".ToCharArray())));
+                        this.BeginInvoke(new Action<string>(text => valueListView.Items[index - 1].SubItems[1].Text = text), average.ToString("F5").TrimEnd("0".ToCharArray()));
                     }
                 }
 
@@ -612,12 +613,12 @@ namespace Dorlavio
                     {
                         if (unit_list[index] == "rad")
                         {
-                            this.Invoke((MethodInvoker)(() => valueListView.Items[index - 1].SubItems[2].Text = "deg"));
+                            this.BeginInvoke((MethodInvoker)(() => valueListView.Items[index - 1].SubItems[2].Text = "deg"));
                             lastUnitArray[index] = "deg";
                         }
                         else if (unit_list[index] == "rad/s")
                         {
-                            this.Invoke((MethodInvoker)(() => valueListView.Items[index - 1].SubItems[2].Text = "deg/s"));
+                            this.BeginInvoke((MethodInvoker)(() => valueListView.Items[index - 1].SubItems[2].Text = "deg/s"));
                             lastUnitArray[index] = "deg/s";
                         }
                     }
@@ -626,7 +627,7 @@ namespace Dorlavio
                 {
                     if ((lastUnitArray[index] == "deg") || (lastUnitArray[index] == "deg/s"))
                     {
-                        this.Invoke((MethodInvoker)(() => valueListView.Items[index - 1].SubItems[2].Text = unit_list[index]));
+                        this.BeginInvoke((MethodInvoker)(() => valueListView.Items[index - 1].SubItems[2].Text = unit_list[index]));
                         lastUnitArray[index] = unit_list[index];
                     }
                 }

@@ -365,5 +365,28 @@ namespace Dorlavio.Tests
             }
             Assert.Empty(bench.Messages);
         });
+
+        [Fact]
+        public void ExploreStopWithTheGraphStreaming() => OnBench(bench =>
+        {
+            bench.Form.graphBox.Checked = true;
+            bench.Start();
+            uint t = 1000;
+            for (; t < 1000 + 200 * 80; t += 200)
+            {
+                bench.Send(0, t, t);
+                System.Threading.Thread.Sleep(2);
+            }
+            bench.Seen(t - 200);
+            bool streaming = true;
+            var thread = new System.Threading.Thread(() => { while (streaming) { bench.Send(0, t, t); t += 200; System.Threading.Thread.Sleep(2); } });
+            thread.Start();
+            System.Threading.Thread.Sleep(300);
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            bench.Click("loggingToolStripButton");
+            streaming = false;
+            thread.Join();
+            Console.WriteLine("EXPLORE stop took " + clock.ElapsedMilliseconds);
+        });
     }
 }

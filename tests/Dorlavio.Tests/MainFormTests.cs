@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Dorlavio.Tests.Library;
 using Microsoft.Win32;
 using WelsaVik;
 using Xunit;
@@ -15,7 +16,7 @@ namespace Dorlavio.Tests
     /// The main window as Program.Main starts it, with the stand-in update server
     /// (stubs/server) and the CAN stand-in, its jobs started from its own buttons and menus.
     /// </summary>
-    public class MainFormTests
+    public partial class MainFormTests
     {
         public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         static readonly string Data = Directory.GetParent(Application.LocalUserAppDataPath).ToString();
@@ -35,23 +36,26 @@ namespace Dorlavio.Tests
         /// seen last, answers the newer-image question with acceptNewImage, and runs body once
         /// the start-up downloads are done.
         /// </summary>
-        static void WithMainForm(Action<MainForm, CanPeer> body, string versionSeen = "0", bool acceptNewImage = true, List<string> messages = null)
+        static void WithMainForm(Action<MainForm, BusPeer> body, string versionSeen = "0", bool acceptNewImage = true, List<string> messages = null, string userKey = "", DialogResult boxAnswer = DialogResult.OK)
         {
             StartUpdateServer();
             foreach (string file in new[] { "Dorlavio.sif", "u.def" })
                 File.Delete(Path.Combine(Data, file));
             Registry.CurrentUser.CreateSubKey("Dorlavio keys").SetValue("version", versionSeen);
-            using (var peer = new CanPeer())
+            Registry.CurrentUser.CreateSubKey("Dorlavio keys").SetValue("key", userKey);
+            MainForm opened = null;
+            using (BusPeer peer = BusPeer.Open())
             {
                 try
                 {
                     Ui.Run(() =>
                     {
-                        using (Ui.AnswerMessageBoxes(DialogResult.OK, messages))
+                        using (Ui.AnswerMessageBoxes(boxAnswer, messages))
                         using (Ui.Answer<UpgradeImageWindow>(w => { w.updateOk = acceptNewImage; w.Close(); }))
                         {
                             var form = new MainForm();
-                            Assert.True(Ui.Pump(() => Ui.Field<BackgroundWorker>(form, "download_worker").IsBusy == false
+                            opened = form;
+                            Assert.True(Ui.Pump(() => Log(form) && Ui.Field<BackgroundWorker>(form, "download_worker").IsBusy == false
                                 && Ui.Field<ToolStripButton>(form, "downloadToolStripButton").Enabled, 20000));
                             if (acceptNewImage)
                                 Assert.True(Ui.Pump(() => ImageStatus(form) == "Image File Loaded.", 20000), ImageStatus(form));
@@ -61,10 +65,18 @@ namespace Dorlavio.Tests
                 }
                 finally
                 {
+                    // The closed window hears no more of the library's device events.
+                    var handlers = (Delegate)typeof(Upgrade).GetField("DeviceChanged", System.Reflection.BindingFlags.NonPublic
+                        | System.Reflection.BindingFlags.Static).GetValue(null);
+                    foreach (Upgrade.DeviceChangedDelegate handler in handlers.GetInvocationList())
+                        if (opened != null && handler.Target == opened)
+                            Upgrade.DeviceChanged -= handler;
                     Upgrade.Disconnect();
                 }
             }
         }
+
+        static bool Log(MainForm form) { System.IO.File.AppendAllText("/tmp/dbg.log", DateTime.Now.ToString("HH:mm:ss.fff") + " busy=" + Ui.Field<BackgroundWorker>(form, "download_worker").IsBusy + " forms=" + string.Join(",", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + (f.Visible ? "+" : "-"))) + "\n"); return true; }
 
         static string ImageStatus(MainForm form)
         {
@@ -76,9 +88,13 @@ namespace Dorlavio.Tests
             Ui.Field<ToolStripItem>(form, item).PerformClick();
         }
 
-        static void Announce(CanPeer peer, byte type, ushort firmware)
+        /// <summary>
+        /// A device of the given type announces its firmware (frame 3) and bootloader (frame 6).
+        /// </summary>
+        static void Announce(BusPeer peer, byte type, ushort firmware, ushort bootloader = 1001)
         {
-            peer.Send(3 << 7, false, type, 0, 1, (byte)(Serial >> 16), (byte)(Serial >> 8), (byte)Serial, (byte)(firmware >> 8), (byte)firmware);
+            peer.Send(CanFrame.Announce(3 << 7, type, 1, Serial, firmware));
+            peer.Send(CanFrame.Announce(6 << 7, type, 1, Serial, bootloader));
         }
 
         static DevicesView Devices(MainForm form)
@@ -146,7 +162,7 @@ namespace Dorlavio.Tests
                 Assert.Equal("Disconnected", status.Text);
                 Click(form, "connectToolStripButton");
                 Assert.StartsWith("Connected to PCAN", status.Text);
-                Assert.NotNull(peer.WaitFor(f => f.Id == SLink.ID_SEARCH_NETWORK && !f.Extended));
+                peer.WaitFor(f => f.Is(SLink.ID_SEARCH_NETWORK));
             }, acceptNewImage: false);
         }
 

@@ -21,10 +21,10 @@ namespace Dorlavio.Tests
         static string DataFolder => Directory.GetParent(Application.LocalUserAppDataPath).ToString();
 
         /// <summary>Where the stand-in upload server (stubs/sftp) keeps what it receives.</summary>
-        static string ServerRoot => Environment.GetEnvironmentVariable("DORLAVIO_SFTP") ?? "/srv/dorlavio-sftp";
+        internal static string ServerRoot => Environment.GetEnvironmentVariable("DORLAVIO_SFTP") ?? "/srv/dorlavio-sftp";
 
         /// <summary>Starts the stand-in upload server unless it runs already.</summary>
-        static void StartServer()
+        internal static void StartServer()
         {
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (dir != null && !File.Exists(Path.Combine(dir.FullName, "stubs/sftp/start-sftp-server.sh")))

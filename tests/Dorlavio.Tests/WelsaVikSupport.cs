@@ -187,12 +187,19 @@ namespace Dorlavio.Tests.Library
                 Environment.SetEnvironmentVariable(variable, null);
         }
 
-        /// <summary>Upgrade.Connect with the stand-in dongle (PCAN_USB or USB2CAN) on a new bus.</summary>
-        public static BusPeer Connect(string dongleName = "PCAN_USB")
+        /// <summary>The stand-in dongle (PCAN_USB or USB2CAN) plugged in, on a new bus.</summary>
+        public static BusPeer Open(string dongleName = "PCAN_USB")
         {
             var bus = new BusPeer();
             Environment.SetEnvironmentVariable(dongleName + "_PORT", bus.dongle.Port.ToString());
             Environment.SetEnvironmentVariable(dongleName + "_PEER", ((IPEndPoint)bus.udp.Client.LocalEndPoint).Port.ToString());
+            return bus;
+        }
+
+        /// <summary>Upgrade.Connect with the stand-in dongle (PCAN_USB or USB2CAN) on a new bus.</summary>
+        public static BusPeer Connect(string dongleName = "PCAN_USB")
+        {
+            BusPeer bus = Open(dongleName);
             Assert.Equal(CANResult.OK, Upgrade.Connect());
             return bus;
         }
