@@ -367,7 +367,7 @@ namespace Dorlavio.Tests
         });
 
         [Fact]
-        public void ExploreStopWithTheGraphStreaming() => OnBench(bench =>
+        public void StopWhileDataStreamsWithTheGraphOpen() => OnBench(bench =>
         {
             bench.Form.graphBox.Checked = true;
             bench.Start();
@@ -386,7 +386,7 @@ namespace Dorlavio.Tests
             bench.Click("loggingToolStripButton");
             streaming = false;
             thread.Join();
-            Console.WriteLine("EXPLORE stop took " + clock.ElapsedMilliseconds);
+            Assert.True(clock.ElapsedMilliseconds < 10000, "Stop took " + clock.ElapsedMilliseconds + " ms");
         });
     }
 }
