@@ -158,7 +158,7 @@ namespace Dorlavio.Tests
         {
             var entries = new List<(string, object)> { ("loggerContent.xml", LoggerContent), ("busData.json", BusData) };
             if (deviceConfig != null)
-                entries.Add(("DeviceConfigs.zip", TestFiles.Zip(new Dictionary<string, object> { { "drive.json", deviceConfig } })));
+                entries.Add(("DeviceConfigs.zip", TestFiles.Zip(("drive.json", deviceConfig))));
             Upgrade.SetSifFile(Library.Sif.Image(Library.Sif.Firmware("fw.srec", "srec"), entries.ToArray()));
             if (Directory.Exists(DataFolder + "/Log"))
                 Directory.Delete(DataFolder + "/Log", true);

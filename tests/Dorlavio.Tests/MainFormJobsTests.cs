@@ -147,12 +147,10 @@ namespace Dorlavio.Tests
         [Fact(Skip = Hangs)]
         public void AnImageFileThatNeedsANewerProgramFetchesItsSetup()
         {
-            string sif = TestFiles.WriteZip("Newer.sif", new Dictionary<string, object>
-            {
-                ["content4.xml"] = "<Dorlavio xmlns=\"dorlavio-2.0\"><SlinkProgrammer><RequiredVersion>9.0</RequiredVersion>"
+            string sif = TestFiles.WriteZip("Newer.sif", ("content4.xml",
+                "<Dorlavio xmlns=\"dorlavio-2.0\"><SlinkProgrammer><RequiredVersion>9.0</RequiredVersion>"
                     + "<AvailableVersion>9.0</AvailableVersion><DownloadLink>http://localhost:8090/setup.zip</DownloadLink></SlinkProgrammer>"
-                    + "<Devices/><Files/></Dorlavio>",
-            });
+                    + "<Devices/><Files/></Dorlavio>"));
             string setup = Path.Combine(Data, "setup", "SLI.msi");
             File.Delete(setup);
             var messages = new List<string>();

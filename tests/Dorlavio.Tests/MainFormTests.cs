@@ -138,12 +138,10 @@ namespace Dorlavio.Tests
         [Fact(Skip = Hangs)]
         public void OpenSifFileLoadsTheChosenFile()
         {
-            string sif = TestFiles.WriteZip("Chosen.sif", new Dictionary<string, object>
-            {
-                ["content4.xml"] = "<Dorlavio xmlns=\"dorlavio-2.0\"><SlinkProgrammer><RequiredVersion>1.0</RequiredVersion>"
+            string sif = TestFiles.WriteZip("Chosen.sif", ("content4.xml",
+                "<Dorlavio xmlns=\"dorlavio-2.0\"><SlinkProgrammer><RequiredVersion>1.0</RequiredVersion>"
                     + "<AvailableVersion>1.0</AvailableVersion><DownloadLink>http://localhost:8090/setup.zip</DownloadLink></SlinkProgrammer>"
-                    + "<Devices><DeviceInfo><Type>16</Type><Name>Chosen Name</Name><Description>d</Description></DeviceInfo></Devices><Files/></Dorlavio>",
-            });
+                    + "<Devices><DeviceInfo><Type>16</Type><Name>Chosen Name</Name><Description>d</Description></DeviceInfo></Devices><Files/></Dorlavio>"));
             WithMainForm((form, peer) =>
             {
                 using (Ui.AnswerFileDialog(sif))

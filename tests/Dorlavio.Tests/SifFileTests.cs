@@ -23,7 +23,7 @@ namespace Dorlavio.Tests.Library
         public void ImageFileIsRead(bool content5)
         {
             string files = Files + Sif.Firmware("fw-old.srec", "srec", "1.100", "1.0", "1.999") + Sif.Firmware("fw.srec", "srec", "1.200");
-            byte[] configs = Sif.Zip(new[] { ("pump.json", (object)"{\"header\":{\"deviceType\":33,\"deviceCoding\":2},"
+            byte[] configs = TestFiles.Zip(new[] { ("pump.json", (object)"{\"header\":{\"deviceType\":33,\"deviceCoding\":2},"
                 + "\"registers\":[{\"registerNumber\":5,\"registerName\":\"Gain\",\"dataType\":\"float\",\"unit\":\"%\",\"value\":2.5}]}"),
                 ("readme.txt", (object)"not a config") });
             // content5.xml takes the programmer versions from S-LinkProgrammerVersion.xml, not from its own SlinkProgrammer.

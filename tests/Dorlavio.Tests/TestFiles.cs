@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
@@ -19,27 +18,23 @@ namespace Dorlavio.Tests
             return dir;
         }
 
-        public static byte[] Zip(IDictionary<string, object> entries)
+        public static byte[] Zip(params (string name, object data)[] entries)
         {
             var memory = new MemoryStream();
-            using (var zip = new ZipOutputStream(memory))
-            {
-                zip.IsStreamOwner = false;
-                foreach (var entry in entries)
+            using (var zip = new ZipOutputStream(memory) { IsStreamOwner = false, UseZip64 = UseZip64.Off })
+                foreach (var (name, data) in entries)
                 {
-                    zip.PutNextEntry(new ZipEntry(entry.Key));
-                    byte[] data = entry.Value as byte[] ?? Encoding.UTF8.GetBytes((string)entry.Value);
-                    zip.Write(data, 0, data.Length);
-                    zip.CloseEntry();
+                    byte[] bytes = data as byte[] ?? Encoding.UTF8.GetBytes((string)data);
+                    zip.PutNextEntry(new ZipEntry(name));
+                    zip.Write(bytes, 0, bytes.Length);
                 }
-            }
             return memory.ToArray();
         }
 
         /// <summary>
         /// Writes a zip of the entries (string: text, byte[]: bytes) to a new file and returns its path.
         /// </summary>
-        public static string WriteZip(string fileName, IDictionary<string, object> entries)
+        public static string WriteZip(string fileName, params (string name, object data)[] entries)
         {
             string path = Path.Combine(NewFolder(), fileName);
             File.WriteAllBytes(path, Zip(entries));

@@ -44,21 +44,8 @@ namespace Dorlavio.Tests.Library
         public static string Build(params (string, object)[] entries)
         {
             string path = Path.Combine(Path.GetTempPath(), "test-" + Guid.NewGuid().ToString("N") + ".sif");
-            File.WriteAllBytes(path, Zip(entries.Concat(new[] { ("faultCodeContent.xml", (object)"<DorlavioFaultCode/>") })));
+            File.WriteAllBytes(path, TestFiles.Zip(entries.Concat(new[] { ("faultCodeContent.xml", (object)"<DorlavioFaultCode/>") }).ToArray()));
             return path;
-        }
-
-        public static byte[] Zip(IEnumerable<(string name, object data)> entries)
-        {
-            var memory = new MemoryStream();
-            using (var zip = new ZipOutputStream(memory) { IsStreamOwner = false, UseZip64 = UseZip64.Off })
-                foreach (var (name, data) in entries)
-                {
-                    byte[] bytes = data as byte[] ?? Encoding.UTF8.GetBytes((string)data);
-                    zip.PutNextEntry(new ZipEntry(name));
-                    zip.Write(bytes, 0, bytes.Length);
-                }
-            return memory.ToArray();
         }
 
         public static byte[] Bytes(int count, int seed)
