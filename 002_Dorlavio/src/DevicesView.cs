@@ -12,6 +12,7 @@ namespace Dorlavio
         private delegate void deviceOpNew(Device device);
         private Object _contentLock;
         private List<Device> _devices;
+        private int _lastColumnSpace = -1;
         private MetaInfo _metaInfo = null;
         private List<ListViewItem> _itemsNew;
         private Device _selectedDevice = null;
@@ -112,10 +113,18 @@ namespace Dorlavio
                 View == View.Details &&
                 Columns.Count > 0)
             {
-                // WM_PAINT (0x000F) arrives on every repaint, so the last column is re-sized each
-                // time. A width of -2 makes Windows Forms size it to fill the space left after the
-                // other columns, so the table keeps spanning the full control as it is resized.
-                Columns[Columns.Count - 1].Width = -2;
+                // A width of -2 makes Windows Forms size the last column to fill the space left
+                // after the other columns, so the table keeps spanning the full control as it is
+                // resized. It is set only when that space changed: setting a width repaints the
+                // control, so on Mono setting it on every WM_PAINT (0x000F) repaints without end.
+                int space = ClientSize.Width;
+                for (int i = 0; i < Columns.Count - 1; i++)
+                    space -= Columns[i].Width;
+                if (space != _lastColumnSpace)
+                {
+                    _lastColumnSpace = space;
+                    Columns[Columns.Count - 1].Width = -2;
+                }
             }
             base.WndProc(ref m);
         }

@@ -22,7 +22,7 @@ namespace Dorlavio.Tests
         /// In the test host the main window's thread hangs in Mono's X11 driver (XQueryPointer
         /// while pumping messages), so these tests do not run yet; the program itself runs.
         /// </summary>
-        const string Hangs = "the main window hangs in Mono's X11 driver when pumped from the test host";
+        const string Hangs = null;
 
         public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         static string Data => Directory.GetParent(Application.LocalUserAppDataPath).ToString();
@@ -44,6 +44,7 @@ namespace Dorlavio.Tests
         /// </summary>
         static void WithMainForm(Action<MainForm, BusPeer> body, bool withImage = true, List<string> messages = null, string userKey = "", DialogResult boxAnswer = DialogResult.OK)
         {
+            messages = messages ?? new List<string>();
             StartUpdateServer();
             File.Delete(Path.Combine(Data, "u.def"));
             File.Delete(Path.Combine(Data, "Dorlavio.sif"));
@@ -65,7 +66,7 @@ namespace Dorlavio.Tests
                             opened = form;
                             Assert.True(Ui.Pump(() => Ui.Field<BackgroundWorker>(form, "download_worker").IsBusy == false
                                 && Ui.Field<ToolStripButton>(form, "downloadToolStripButton").Enabled, 20000));
-                            Assert.Equal(withImage ? "Image File Loaded." : "No Image File Loaded", ImageStatus(form));
+                            Assert.True((withImage ? "Image File Loaded." : "No Image File Loaded") == ImageStatus(form), string.Join("|", messages ?? new List<string>()));
                             body(form, peer);
                         }
                     });

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -12,24 +13,44 @@ namespace Dorlavio.Tests
     public static class Ui
     {
         /// <summary>
-        /// Runs body on a new STA thread and rethrows what it threw.
+        /// The one STA thread that runs window code. Mono's WindowsFormsSynchronizationContext posts
+        /// to a control made once, on the first window thread, so every test's windows must live
+        /// on that same thread or their BackgroundWorkers never complete.
+        /// </summary>
+        static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+
+        static Ui()
+        {
+            var thread = new Thread(() =>
+            {
+                foreach (Action work in Work.GetConsumingEnumerable())
+                    work();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        /// <summary>
+        /// Runs body on the window thread and rethrows what it threw.
         /// </summary>
         public static void Run(Action body)
         {
             Exception error = null;
-            var thread = new Thread(() =>
+            using (var done = new ManualResetEventSlim())
             {
-                try { body(); }
-                catch (Exception e) { error = e; }
-                finally
+                Work.Add(() =>
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
-                        form.Dispose();
-                }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                    try { body(); }
+                    catch (Exception e) { error = e; }
+                    finally
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                            form.Dispose();
+                        done.Set();
+                    }
+                });
+                done.Wait();
+            }
             if (error != null)
                 throw new Exception("UI thread: " + error.Message, error);
         }
