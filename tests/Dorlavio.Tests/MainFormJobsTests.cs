@@ -37,7 +37,7 @@ namespace Dorlavio.Tests
             return Directory.Exists(path) ? Directory.GetFiles(path).Length : 0;
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void UpgradeDeviceFlashesTheFirmwareAndTheUploadTimerPushesItsLog()
         {
             SupportTests.StartServer();
@@ -53,22 +53,21 @@ namespace Dorlavio.Tests
             });
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void UpgradeAllDevicesFlashesEachDeviceWithNewerFirmware()
         {
+            var messages = new List<string>();
             WithMainForm((form, peer) =>
             {
                 var device = new FakeDevice(peer, 16, 1, Serial, 0);
                 Select(form, peer, 16, 1002);
-                var messages = new List<string>();
-                using (Ui.AnswerMessageBoxes(DialogResult.Yes, messages))
-                    Click(form, "upgradeAllToolStripButton");
+                Click(form, "upgradeAllToolStripButton");
                 Assert.Equal(SampleImage("ThrusterFirmware_1_3.srec"), device.Transfers.Single().Data.Take(48));
                 Assert.Contains(messages, m => m.Contains("Finished upgrading all devices."));
-            }, boxAnswer: DialogResult.Yes);
+            }, messages: messages, boxAnswer: DialogResult.Yes);
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void UpgradeBootloaderThenTheFirmwareOnceTheDeviceIsBack()
         {
             WithMainForm((form, peer) =>
@@ -85,7 +84,7 @@ namespace Dorlavio.Tests
             }, boxAnswer: DialogResult.Yes);
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void UploadDataSendsTheStoredFilesAndDeletesThem()
         {
             SupportTests.StartServer();
@@ -113,7 +112,7 @@ namespace Dorlavio.Tests
             }, userKey: "SAMPLE-SERVICE-KEY");
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void DeviceControlOpensForAListedDevice()
         {
             File.Copy(Path.Combine(Repo, "stubs/plugins/DeviceControl/bin/Debug/net48/DeviceControl.dll"), Path.Combine(Data, "DeviceControl.dll"), true);
@@ -126,7 +125,7 @@ namespace Dorlavio.Tests
             }, userKey: "SAMPLE-SERVICE-KEY");
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void DownloadManagerOpensFromItsMenuAndForADeviceUpgradedOutsideSLink()
         {
             WithMainForm((form, peer) =>
@@ -144,13 +143,10 @@ namespace Dorlavio.Tests
             });
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void AnImageFileThatNeedsANewerProgramFetchesItsSetup()
         {
-            string sif = TestFiles.WriteZip("Newer.sif", ("content4.xml",
-                "<Dorlavio xmlns=\"dorlavio-2.0\"><SlinkProgrammer><RequiredVersion>9.0</RequiredVersion>"
-                    + "<AvailableVersion>9.0</AvailableVersion><DownloadLink>http://localhost:8090/setup.zip</DownloadLink></SlinkProgrammer>"
-                    + "<Devices/><Files/></Dorlavio>"));
+            string sif = ImageFile("9.0", "9.0");
             string setup = Path.Combine(Data, "setup", "SLI.msi");
             File.Delete(setup);
             var messages = new List<string>();

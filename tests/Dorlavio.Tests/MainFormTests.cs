@@ -18,12 +18,6 @@ namespace Dorlavio.Tests
     /// </summary>
     public partial class MainFormTests
     {
-        /// <summary>
-        /// In the test host the main window's thread hangs in Mono's X11 driver (XQueryPointer
-        /// while pumping messages), so these tests do not run yet; the program itself runs.
-        /// </summary>
-        const string Hangs = null;
-
         public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         static string Data => Directory.GetParent(Application.LocalUserAppDataPath).ToString();
         const string Www = "/tmp/dorlavio-www";
@@ -49,8 +43,7 @@ namespace Dorlavio.Tests
             File.Delete(Path.Combine(Data, "u.def"));
             File.Delete(Path.Combine(Data, "Dorlavio.sif"));
             if (withImage)
-                using (var client = new System.Net.WebClient())
-                    client.DownloadFile("http://localhost:8090/Dorlavio.sif", Path.Combine(Data, "Dorlavio.sif"));
+                File.Copy(Path.Combine(Www, "Dorlavio.sif"), Path.Combine(Data, "Dorlavio.sif"));
             Registry.CurrentUser.CreateSubKey("Dorlavio keys").SetValue("version", "2");
             Registry.CurrentUser.CreateSubKey("Dorlavio keys").SetValue("key", userKey);
             MainForm opened = null;
@@ -108,7 +101,7 @@ namespace Dorlavio.Tests
             return Ui.Field<DevicesView>(form, "listDevices");
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void StartLoadsTheImageFileAndFetchesTheUserProfile()
         {
             WithMainForm((form, peer) =>
@@ -119,7 +112,7 @@ namespace Dorlavio.Tests
             }, userKey: "SAMPLE-SERVICE-KEY");
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void CheckForUpdatesDownloadsANewerImageFile()
         {
             WithMainForm((form, peer) =>
@@ -136,24 +129,32 @@ namespace Dorlavio.Tests
             });
         }
 
-        [Fact(Skip = Hangs)]
+        /// <summary>
+        /// An image file of the test pump that needs (required) and offers (available) these
+        /// program versions, with the stand-in server's setup.zip as the newer program.
+        /// </summary>
+        static string ImageFile(string required, string available)
+        {
+            return Sif.Build(("content5.xml", Sif.Content(Sif.Firmware("fw.srec", "srec"))), ("fw.srec", Sif.Srec(0x08004000, Sif.Bytes(32, 1))),
+                ("S-LinkProgrammerVersion.xml", $"<SlinkProgrammerVersion><RequiredVersion>{required}</RequiredVersion><AvailableVersion>{available}</AvailableVersion>"
+                    + "<DownloadLink>http://localhost:8090/setup.zip</DownloadLink></SlinkProgrammerVersion>"));
+        }
+
+        [Fact]
         public void OpenSifFileLoadsTheChosenFile()
         {
-            string sif = TestFiles.WriteZip("Chosen.sif", ("content4.xml",
-                "<Dorlavio xmlns=\"dorlavio-2.0\"><SlinkProgrammer><RequiredVersion>1.0</RequiredVersion>"
-                    + "<AvailableVersion>1.0</AvailableVersion><DownloadLink>http://localhost:8090/setup.zip</DownloadLink></SlinkProgrammer>"
-                    + "<Devices><DeviceInfo><Type>16</Type><Name>Chosen Name</Name><Description>d</Description></DeviceInfo></Devices><Files/></Dorlavio>"));
+            string sif = ImageFile("1.0", "1.0");
             WithMainForm((form, peer) =>
             {
                 using (Ui.AnswerFileDialog(sif))
                 {
                     Click(form, "openToolStripButton");
-                    Assert.True(Ui.Pump(() => Upgrade.GetDeviceInfo().DeviceName(new Device(16, Serial, 1, 1, 1)) == "Chosen Name"));
+                    Assert.True(Ui.Pump(() => Upgrade.GetDeviceInfo().DeviceName(Sif.Pump) == "Pump"));
                 }
             });
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void ConnectAndDisconnect()
         {
             WithMainForm((form, peer) =>
@@ -168,7 +169,7 @@ namespace Dorlavio.Tests
             });
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void AnnouncedDeviceIsListedWithItsAvailableFirmware()
         {
             WithMainForm((form, peer) =>
@@ -180,7 +181,7 @@ namespace Dorlavio.Tests
             });
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void EnterUserKeyShowsTheUserOfASampleKey()
         {
             WithMainForm((form, peer) =>
@@ -197,7 +198,7 @@ namespace Dorlavio.Tests
             });
         }
 
-        [Fact(Skip = Hangs)]
+        [Fact]
         public void SpecialPurposeFirmwareIsPutInPlaceAndResetRestoresIt()
         {
             WithMainForm((form, peer) =>

@@ -30,15 +30,5 @@ namespace Dorlavio.Tests
                 }
             return memory.ToArray();
         }
-
-        /// <summary>
-        /// Writes a zip of the entries (string: text, byte[]: bytes) to a new file and returns its path.
-        /// </summary>
-        public static string WriteZip(string fileName, params (string name, object data)[] entries)
-        {
-            string path = Path.Combine(NewFolder(), fileName);
-            File.WriteAllBytes(path, Zip(entries));
-            return path;
-        }
     }
 }

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Dorlavio.Tests.Library;
+using WelsaVik;
+using Xunit;
+
+namespace Dorlavio.Tests
+{
+    /// <summary>
+    /// The upgrade window over the CAN stand-in, with the test pump played by FakeDevice.
+    /// </summary>
+    public class UpgradeFormTests
+    {
+        static readonly byte[] FirmwareImage = Sif.Bytes(600, 7), BootloaderImage = Sif.Bytes(300, 8);
+        const string Bootloader = "<Bootloader><FileName>bl.srec</FileName><Devices><Device><Type>33</Type></Device></Devices>"
+            + "<Version>1.2</Version></Bootloader>";
+
+        /// <summary>
+        /// Shows the upgrade window for the pump until it closes; message boxes are answered OK.
+        /// </summary>
+        static (DialogResult result, FakeDevice pump) Show(ImageChoice choice, byte programStartAnswer, List<string> messages = null)
+        {
+            Upgrade.SetSifFile(Sif.Image(Bootloader + Sif.Firmware("fw.srec", "srec"),
+                ("fw.srec", Sif.Srec(0x08004000, FirmwareImage)), ("bl.srec", Sif.Srec(0x08000000, BootloaderImage))));
+            using (BusPeer bus = BusPeer.Connect())
+            {
+                Device device = bus.Discover(Sif.Type, Sif.Hw, Sif.Serial, 1100);
+                var pump = new FakeDevice(bus, Sif.Type, Sif.Hw, Sif.Serial, programStartAnswer);
+                DialogResult result = DialogResult.None;
+                Ui.Run(() =>
+                {
+                    using (Ui.AnswerMessageBoxes(DialogResult.OK, messages))
+                        result = new UpgradeForm(device, choice).ShowDialog();
+                });
+                return (result, pump);
+            }
+        }
+
+        [Fact]
+        public void ClosesWithOkAfterASuccessfulFirmwareUpgrade()
+        {
+            var (result, pump) = Show(ImageChoice.FIRMWARE, 0);
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(FirmwareImage, pump.Transfers.Single().Data);
+        }
+
+        [Fact]
+        public void ShowsTheResultAndClosesWithAbortWhenTheDeviceAborts()
+        {
+            var messages = new List<string>();
+            var (result, pump) = Show(ImageChoice.FIRMWARE, 0xFF, messages);
+            Assert.Equal(DialogResult.Abort, result);
+            Assert.Contains(messages, m => m.Contains("The upgrade failed: " + UpgradeResult.DEVICE_NACK));
+        }
+
+        [Fact]
+        public void BootloaderUpgradeSendsTheBootloaderImage()
+        {
+            var (result, pump) = Show(ImageChoice.BOOTLOADER, 0);
+            Assert.Equal(DialogResult.OK, result);
+            Assert.Equal(BootloaderImage, pump.Transfers.Single().Data);
+        }
+    }
+}
