@@ -460,7 +460,6 @@ namespace Dorlavio
             }
             else
             {
-                readNextParameter = true;
                 if (storedDeviceConfig != null)
                 {
                     // Here parameterIndex - 1 is the register that just timed out, because the
@@ -472,6 +471,9 @@ namespace Dorlavio
                     stringBuild.AppendLine(logger_device_info.ParameterInfo[parameterIndex - 1].ParameterRegisterNumber + ", " + logger_device_info.ParameterInfo[parameterIndex - 1].ParameterName + ": Not available " + logger_device_info.ParameterInfo[parameterIndex - 1].RegisterUnit);
 
                 }
+                // Set after the line is written: after the last register the main loop ends and
+                // writes the text out as soon as it sees this.
+                readNextParameter = true;
             }
         }
         public string getLogName()

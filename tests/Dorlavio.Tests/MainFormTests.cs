@@ -115,6 +115,7 @@ namespace Dorlavio.Tests
         [Fact]
         public void CheckForUpdatesDownloadsANewerImageFile()
         {
+            var messages = new List<string>();
             WithMainForm((form, peer) =>
             {
                 File.WriteAllText(Path.Combine(Www, "imageVersion.xml"), "<DorlavioImageVersion Version=\"3\" />");
@@ -122,11 +123,11 @@ namespace Dorlavio.Tests
                 using (Ui.Answer<UpgradeImageWindow>(w => { asked = true; w.updateOk = true; w.Close(); }))
                 {
                     Click(form, "downloadToolStripButton");
-                    Assert.True(Ui.Pump(() => asked && ImageStatus(form) == "Image File Loaded.", 20000));
+                    Assert.True(Ui.Pump(() => asked && ImageStatus(form) == "Image File Loaded.", 20000), asked + " " + ImageStatus(form) + " " + string.Join("|", messages));
                 }
                 Assert.True(File.Exists(Path.Combine(Data, "Dorlavio.sif")));
                 Assert.Equal("3", Registry.CurrentUser.CreateSubKey("Dorlavio keys").GetValue("version"));
-            });
+            }, messages: messages);
         }
 
         /// <summary>
