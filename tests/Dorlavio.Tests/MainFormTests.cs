@@ -59,7 +59,7 @@ namespace Dorlavio.Tests
                             opened = form;
                             Assert.True(Ui.Pump(() => Ui.Field<BackgroundWorker>(form, "download_worker").IsBusy == false
                                 && Ui.Field<ToolStripButton>(form, "downloadToolStripButton").Enabled, 20000));
-                            Assert.True((withImage ? "Image File Loaded." : "No Image File Loaded") == ImageStatus(form), string.Join("|", messages ?? new List<string>()));
+                            Assert.True((withImage ? "Image File Loaded." : "No Image File Loaded") == ImageStatus(form), string.Join("|", messages));
                             body(form, peer);
                         }
                     });
