@@ -11,6 +11,7 @@ namespace Dorlavio
         {
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
+            WindowThreadContext.Install();
             NetworkInfo.ServerUrl = Properties.Resources.ImageVersionUrl;
             Application.Run(new MainForm());
         }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Dorlavio.Tests
 {
-    // The "CAN Capture" window as MainForm opens it, with frames sent by a peer on the virtual bus.
+    // The "CAN Capture" window as MainForm opens it from its menu, with frames sent by a peer on the virtual bus.
     public class BusLoggerTests
     {
         static void Click(Form form, string button) => ((Button)form.Controls.Find(button, true)[0]).PerformClick();
@@ -17,35 +17,23 @@ namespace Dorlavio.Tests
         static ListView List(Form form) => (ListView)form.Controls.Find("traceListView", true)[0];
 
         /// <summary>
-        /// Runs a capture session for user "Tester" on a connected bus; returns the name of the
-        /// one new zip in the data folder's "Trace" folder and the lines of the trace in it.
+        /// Runs a capture session in the window the main window's CAN Capture menu item opens, for
+        /// the sample service key's user, on a bus the main window is plugged into; returns the
+        /// name of the one new zip in the data folder's "Trace" folder and the lines of the trace in it.
         /// </summary>
         static (string name, string[] lines) Capture(Action<CanPeer, BusLogger> session)
         {
             string traceDir = Path.Combine(Directory.GetParent(Application.LocalUserAppDataPath).ToString(), "Trace");
             string[] before = Directory.Exists(traceDir) ? Directory.GetFiles(traceDir, "*.zip") : new string[0];
-            var profile = new DorlavioUserProfileInfo();
-            profile.Populate(new DorlavioXmlUserProfileData { usersInTheList = 1, userInfo = new[] { new UserInfo { key = "bus-logger-key", user = "Tester" } } });
-            profile.SetupUser("bus-logger-key");
-            Registry.CurrentUser.CreateSubKey("Dorlavio keys").DeleteValue("key", false);
-
-            using (var peer = new CanPeer())
+            MainFormTests.WithMainForm((main, bus) =>
             {
-                Assert.Equal(CANResult.OK, Upgrade.Connect());
-                try
+                using (var peer = new CanPeer())
                 {
-                    Ui.Run(() =>
-                    {
-                        var form = new BusLogger(profile);
-                        form.Show();
-                        session(peer, form);
-                    });
+                    MainFormTests.PlugInto(peer, main);
+                    MainFormTests.Click(main, "busLoggerToolStripMenuItem");
+                    session(peer, Ui.Find<BusLogger>());
                 }
-                finally
-                {
-                    Upgrade.Disconnect();
-                }
-            }
+            }, userKey: "SAMPLE-SERVICE-KEY");
 
             string zip = Assert.Single(Directory.GetFiles(traceDir, "*.zip").Except(before));
             using (var file = new ZipFile(zip) { Password = "ZIP_PASSWORD_PLACEHOLDER" })
@@ -77,7 +65,7 @@ namespace Dorlavio.Tests
                 Click(form, "stopButton");
             });
 
-            Assert.Matches(@"^Tester'\d+\.[a-z]{3}\.\d{4} \d\d\.\d\d\.\d\d'trace\.zip$", name);
+            Assert.Matches(@"^Sample Technician'\d+\.[a-z]{3}\.\d{4} \d\d\.\d\d\.\d\d'trace\.zip$", name);
             Assert.Equal(new[] { "18EAFFF0,EXT,3,00 FF 01", "123,STD,8,01 02 03 04 05 06 07 08", "09F80123,EXT,0," }, Frames(lines));
         }
 

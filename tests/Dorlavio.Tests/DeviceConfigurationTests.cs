@@ -12,7 +12,8 @@ namespace Dorlavio.Tests
 {
     /// <summary>
     /// Device › Configure Device (ConfigurationFileManager) and Device › Device Coding
-    /// (DeviceOptionForm), driven through their controls as a user would.
+    /// (DeviceOptionForm), opened from the main window and driven through their controls as a
+    /// user would.
     /// </summary>
     public class DeviceConfigurationTests
     {
@@ -40,59 +41,50 @@ namespace Dorlavio.Tests
 
         static void SetValue(Form form, int row, string text) => Find<DataGridView>(form, "registerGridView").Rows[row].Cells["valueColumn"].Value = text;
 
+        /// <summary>
+        /// Configure Device as the user opens it from the main window's Device menu, for the
+        /// sample thruster with the sample image file's configuration (4001 Max thrust, 4002 Trim
+        /// offset, 4003 Ramp time).
+        /// </summary>
         [Fact]
         public void ReadsRegistersAndWritesChangedValuesCheckedByTheDevice()
         {
-            using (var peer = new CanPeer())
+            var texts = new List<string>();
+            RegisterPeer device = null;
+            MainFormTests.WithMainForm((main, bus) =>
             {
-                Assert.Equal(CANResult.OK, Upgrade.Connect());
-                var device = new RegisterPeer(peer, Serial);
-                try
+                using (var peer = new CanPeer())
+                using (device = new RegisterPeer(peer, Serial))
                 {
-                    device.Registers[4001] = 10;
-                    device.Registers[4002] = unchecked((uint)-5);
-                    device.Registers[4003] = Bits(1.5f);
-                    device.Registers[4004] = 3;
-                    device.Nack.Add(4004);
-                    var texts = new List<string>();
-                    Ui.Run(() =>
-                    {
-                        var form = new ConfigurationFileManager(Config(), Pump(), new DorlavioUserProfileInfo());
-                        form.Show();
-                        Button read = Find<Button>(form, "readButton"), write = Find<Button>(form, "writeButton");
-                        read.PerformClick();
-                        Assert.True(Ui.Pump(() => read.Enabled), "read did not finish");
-                        Assert.Equal(new[] { "10", "-5", 1.5f.ToString(), "Not available" }, Column(form, "deviceValueColumn"));
+                    device.Registers[4001] = 80;
+                    device.Registers[4002] = unchecked((uint)-2);
+                    device.Nack.Add(4003);
+                    MainFormTests.SelectOn(peer, main, 16, Serial);
+                    MainFormTests.Click(main, "configureDeviceToolStripMenuItem");
+                    var form = Ui.Find<ConfigurationFileManager>();
+                    Button read = Find<Button>(form, "readButton"), write = Find<Button>(form, "writeButton");
+                    read.PerformClick();
+                    Assert.True(Ui.Pump(() => read.Enabled), "read did not finish");
+                    Assert.Equal(new[] { "80", "-2", "Not available" }, Column(form, "deviceValueColumn"));
 
-                        // 4001 keeps the device's value and is not written; 4004 is refused.
-                        SetValue(form, 1, "-7");
-                        SetValue(form, 2, 2.25f.ToString());
-                        SetValue(form, 3, "5");
-                        using (Ui.AnswerMessageBoxes(DialogResult.OK, texts))
-                        {
-                            write.PerformClick();
-                            Assert.True(Ui.Pump(() => texts.Count == 1), "no write result");
-                            Assert.Equal(new[] { "", "Written", "Written", "Failed: Register not supported" }, Column(form, "statusColumn"));
+                    // 4001 keeps the device's value and is not written; 4003 is refused.
+                    SetValue(form, 1, "-7");
+                    SetValue(form, 2, 2.25f.ToString());
+                    write.PerformClick();
+                    Assert.True(Ui.Pump(() => texts.Count == 1), "no write result");
+                    Assert.Equal(new[] { "", "Written", "Failed: Register not supported" }, Column(form, "statusColumn"));
 
-                            // A device that does not answer: the write fails.
-                            device.Dispose();
-                            SetValue(form, 0, "11");
-                            write.PerformClick();
-                            Assert.True(Ui.Pump(() => texts.Count == 2), "no write result");
-                        }
-                    });
-                    Assert.Equal(new[] { (4002, unchecked((uint)-7)), (4003, Bits(2.25f)), (4004, 5u) },
-                                 device.Sets.Select(s => ((int)s.Key, s.Value)));
-                    Assert.Contains("2 registers written, 1 failed", texts[0]);
-                    Assert.Contains("4004, Mode: Register not supported", texts[0]);
-                    Assert.Contains("4001, Delay: No reply", texts[1]);
-                }
-                finally
-                {
+                    // A device that does not answer: the write fails.
                     device.Dispose();
-                    Upgrade.Disconnect();
+                    SetValue(form, 0, "81");
+                    write.PerformClick();
+                    Assert.True(Ui.Pump(() => texts.Count == 2), "no write result");
                 }
-            }
+            }, messages: texts, userKey: "SAMPLE-SERVICE-KEY");
+            Assert.Equal(new[] { (4002, unchecked((uint)-7)), (4003, Bits(2.25f)) }, device.Sets.Select(s => ((int)s.Key, s.Value)));
+            Assert.Contains("1 registers written, 1 failed", texts[0]);
+            Assert.Contains("4003, Ramp time: Register not supported", texts[0]);
+            Assert.Contains("4001, Max thrust: No reply", texts[1]);
         }
 
         [Fact]
@@ -133,34 +125,30 @@ namespace Dorlavio.Tests
             }
         }
 
+        /// <summary>
+        /// Device Coding as the user opens it from the main window's Device menu, for the sample
+        /// thruster, whose firmware the sample image file has uncoded and for coding 2.
+        /// </summary>
         [Fact]
         public void DeviceCodingFlashesTheFirmwareOfTheChosenCoding()
         {
-            byte[] uncoded = Sif.Bytes(64, 1), coded = Sif.Bytes(80, 2);
-            Upgrade.SetSifFile(Sif.Image(Sif.Firmware("uncoded.srec", "srec") + Sif.Firmware("coded.srec", "srec", more: "<DeviceOption>2</DeviceOption>"),
-                ("uncoded.srec", Sif.Srec(0x08004000, uncoded)), ("coded.srec", Sif.Srec(0x08004000, coded))));
-            using (BusPeer bus = BusPeer.Connect())
+            var texts = new List<string>();
+            FakeDevice thruster = null;
+            MainFormTests.WithMainForm((main, bus) =>
             {
-                WelsaVik.Device device = bus.Discover(Sif.Type, Sif.Hw, Sif.Serial, 1100);
-                var pump = new FakeDevice(bus, Sif.Type, Sif.Hw, Sif.Serial, 0);
-                var texts = new List<string>();
-                Ui.Run(() =>
-                {
-                    var form = new DeviceOptionForm(device);
-                    form.Show();
-                    ComboBox codings = Find<ComboBox>(form, "codingComboBox");
-                    Assert.Equal(2, codings.Items.Count);
-                    Assert.StartsWith("No coding", (string)codings.SelectedItem);
-                    codings.SelectedIndex = 1;
-                    using (Ui.AnswerMessageBoxes(DialogResult.Yes, texts))
-                    {
-                        Find<Button>(form, "setButton").PerformClick();
-                        Assert.True(Ui.Pump(() => texts.Count == 2, 30000), "no result");
-                    }
-                });
-                Assert.Equal(coded, Assert.Single(pump.Transfers).Data);
-                Assert.Contains("Coding 2 set.", texts[1]);
-            }
+                thruster = new FakeDevice(bus, 16, 1, Serial, 0);
+                MainFormTests.Select(main, bus, 16, 1002);
+                MainFormTests.Click(main, "deviceOptionToolStripMenuItem");
+                var form = Ui.Find<DeviceOptionForm>();
+                ComboBox codings = Find<ComboBox>(form, "codingComboBox");
+                Assert.Equal(2, codings.Items.Count);
+                Assert.StartsWith("No coding", (string)codings.SelectedItem);
+                codings.SelectedIndex = 1;
+                Find<Button>(form, "setButton").PerformClick();
+                Assert.True(Ui.Pump(() => texts.Count == 2, 30000), "no result");
+            }, messages: texts, userKey: "SAMPLE-SERVICE-KEY", boxAnswer: DialogResult.Yes);
+            Assert.Equal(MainFormTests.SampleImage("ThrusterFirmware_1_3_twin.srec"), Assert.Single(thruster.Transfers).Data.Take(48));
+            Assert.Contains("Coding 2 set.", texts[1]);
         }
     }
 }

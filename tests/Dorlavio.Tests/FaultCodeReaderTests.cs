@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Dorlavio.Tests
 {
-    // The Fault Code Reader window as MainForm opens it, reading a device the test plays on the
-    // CAN stand-in: fault banks over PGN 130825, counters over PGN 130819.
+    // The Fault Code Reader window, from MainForm or as MainForm opens it, reading a device the
+    // test plays on the CAN stand-in: fault banks over PGN 130825, counters over PGN 130819.
     public class FaultCodeReaderTests
     {
         const uint Serial = 0x012345;
@@ -82,53 +82,58 @@ namespace Dorlavio.Tests
             }) { IsBackground = true }.Start();
         }
 
+        /// <summary>
+        /// The reader as the user opens it: the main window with the sample image file and the
+        /// sample service key, the sample thruster (type 16) selected, the Read Faults button; the
+        /// layouts, texts and counters are the sample image file's.
+        /// </summary>
         [Fact]
         public void ReadsBothBanksAndCountersAndSavesThemForUpload()
         {
             string[] before = SavedZips();
-            using (var peer = new CanPeer())
-            using (var registers = new RegisterPeer(peer, Serial))
-            using (var stop = new CancellationTokenSource())
+            MainFormTests.WithMainForm((main, bus) =>
             {
-                registers.Registers[300] = 17;
-                registers.Nack.Add(301);
-                AnswerFaults(peer, registers, new Dictionary<(int, int), byte[]>
+                using (var peer = new CanPeer())
+                using (var registers = new RegisterPeer(peer, Serial))
+                using (var stop = new CancellationTokenSource())
                 {
-                    [(0, 0)] = new byte[] { 12, 0, 1, 2, 0x10, 0x0E, 0, 0 },   // code 12, instance 1, condition 2, 3600 hours
-                    [(1, 0)] = new byte[] { 7, 0, 0xFB, 0xFF },                 // code 7, -5
-                }, stop.Token);
-                Assert.Equal(CANResult.OK, Upgrade.Connect());
-                try
-                {
-                    Ui.Run(() =>
+                    registers.Registers[300] = 17;
+                    registers.Nack.Add(301);
+                    AnswerFaults(peer, registers, new Dictionary<(int, int), byte[]>
                     {
-                        FaultCodeReader form = Open();
-                        form.Show();
+                        [(0, 0)] = new byte[] { 1, 0, 1, 1, 0x10, 0x0E, 0, 0 },   // code 1, instance 1, condition 1, 3600 hours
+                        [(1, 0)] = new byte[] { 2, 0, 0xFB, 0xFF },                // code 2, -5
+                    }, stop.Token);
+                    MainFormTests.SelectOn(peer, main, 16, Serial);
+                    MainFormTests.Click(main, "readFaultToolStripButton");
+                    var form = Ui.Find<FaultCodeReader>();
+                    try
+                    {
                         Assert.True(Ui.Pump(() => Rows(form, "counterListView").Length == 2));
-                        Assert.Equal(new[] { new[] { "0", "Overheat (12)", "Bow (1)", "Active (2)", "3600" } }, Rows(form, "bank0ListView"));
-                        Assert.Equal(new[] { new[] { "0", "Low voltage (7)", "-5" } }, Rows(form, "bank1ListView"));
-                        Assert.Equal(new[] { new[] { "300", "Starts", "17", "count" }, new[] { "301", "Trips", "Not available", "count" } },
+                        Assert.Equal(new[] { new[] { "0", "Motor overheat (1)", "Bow thruster (1)", "Active (1)", "3600" } }, Rows(form, "bank0ListView"));
+                        Assert.Equal(new[] { new[] { "0", "Low supply voltage (2)", "-5" } }, Rows(form, "bank1ListView"));
+                        Assert.Equal(new[] { new[] { "300", "Power-ups", "17", "count" }, new[] { "301", "Overheat trips", "Not available", "count" } },
                                      Rows(form, "counterListView"));
-                    });
+                    }
+                    finally
+                    {
+                        form.Close();
+                        stop.Cancel();
+                    }
                 }
-                finally
-                {
-                    stop.Cancel();
-                    Upgrade.Disconnect();
-                }
-            }
+            }, userKey: "SAMPLE-SERVICE-KEY");
 
             string zip = Assert.Single(SavedZips().Except(before));
             try
             {
-                Assert.Matches(@"^Thruster_SN74565_.*_faultcodes\.zip$", Path.GetFileName(zip));
+                Assert.Matches(@"^Sample Thruster Controller_SN74565_.*_faultcodes\.zip$", Path.GetFileName(zip));
                 using (var file = new ZipFile(zip) { Password = "ZIP_PASSWORD_PLACEHOLDER" })
                 {
                     ZipEntry report = file.Cast<ZipEntry>().Single(e => e.Name.EndsWith(".txt"));
                     string text = new StreamReader(file.GetInputStream(report)).ReadToEnd();
-                    Assert.Contains("Entry 0: code: Overheat (12), instance: Bow (1), condition: Active (2), hours: 3600", text);
-                    Assert.Contains("Entry 0: code: Low voltage (7), temperature: -5", text);
-                    Assert.Contains("300, Starts: 17 count", text);
+                    Assert.Contains("Entry 0: code: Motor overheat (1), instance: Bow thruster (1), condition: Active (1), hours: 3600", text);
+                    Assert.Contains("Entry 0: code: Low supply voltage (2), temperature: -5", text);
+                    Assert.Contains("300, Power-ups: 17 count", text);
                     Assert.NotNull(file.GetEntry("S-link devices.json"));
                 }
             }

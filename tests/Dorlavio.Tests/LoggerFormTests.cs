@@ -54,15 +54,6 @@ namespace Dorlavio.Tests
 
         static string DataFolder => Directory.GetParent(Application.LocalUserAppDataPath).ToString();
 
-        static LoggerFormTests()
-        {
-            // ParameterReader writes the version of Assembly.GetEntryAssembly(): Dorlavio.exe in the
-            // program, none in xunit's test AppDomain. Running an exe's Main in this domain (the
-            // dpinst stand-in, which only counts files) gives the domain an entry assembly.
-            if (Assembly.GetEntryAssembly() == null)
-                AppDomain.CurrentDomain.ExecuteAssembly(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "dpinst.exe"));
-        }
-
         /// <summary>The logger window open for the drive on the stand-in bus, with its peers.</summary>
         sealed class Bench
         {
@@ -104,10 +95,21 @@ namespace Dorlavio.Tests
             return user;
         }
 
-        static void Announce(CanPeer peer, byte type, uint serial)
+        internal static void Announce(CanPeer peer, byte type, uint serial)
         {
             peer.Send(0x185, false, type, 0x07, 0xD1, (byte)(serial >> 16), (byte)(serial >> 8), (byte)serial, 0x04, 0x4C);
             Assert.True(Ui.Pump(() => Upgrade.GetConnectedDevices().Any(d => d.SerialNumber.ToUInt32() == serial)), "device not found");
+        }
+
+        /// <summary>
+        /// Removes the log folders, so a test sees only its own zip (one of an earlier test,
+        /// named for the same second, would be overwritten).
+        /// </summary>
+        static void ClearLogs()
+        {
+            foreach (string folder in new[] { "/Log", "/Logs" })
+                if (Directory.Exists(DataFolder + folder))
+                    Directory.Delete(DataFolder + folder, true);
         }
 
         static string[] Zips() => Directory.Exists(DataFolder + "/Logs") ? Directory.GetFiles(DataFolder + "/Logs", "*.zip") : new string[0];
@@ -160,8 +162,7 @@ namespace Dorlavio.Tests
             if (deviceConfig != null)
                 entries.Add(("DeviceConfigs.zip", TestFiles.Zip(("drive.json", deviceConfig))));
             Upgrade.SetSifFile(Library.Sif.Image(Library.Sif.Firmware("fw.srec", "srec"), entries.ToArray()));
-            if (Directory.Exists(DataFolder + "/Log"))
-                Directory.Delete(DataFolder + "/Log", true);
+            ClearLogs();
             Ui.Run(() =>
             {
                 var bench = new Bench();
@@ -195,47 +196,65 @@ namespace Dorlavio.Tests
             });
         }
 
+        /// <summary>
+        /// The logger as the user starts it: the main window with the sample image file and the
+        /// sample service key, the sample thruster (type 16) selected, its Logger button; the
+        /// channels, default setup and parameters are the sample image file's.
+        /// </summary>
         [Fact]
-        public void StartThenStopStoresTheLogOfThePresetChannels() => OnBench(bench =>
+        public void StartThenStopStoresTheLogOfThePresetChannels()
         {
-            bench.Device.Registers[10] = Bits(1.5f);
-            bench.Device.Registers[11] = 1234;
-            bench.Device.Nack.Add(12);
-            string[] before = Zips();
-            bench.Field<ComboBox>("defaultSetupBox").SelectedItem = "engine";
+            var bench = new Bench();
+            ClearLogs();
+            MainFormTests.WithMainForm((main, bus) =>
+            {
+                using (bench.Peer = new CanPeer())
+                {
+                    MainFormTests.SelectOn(bench.Peer, main, 16, Serial);
+                    using (bench.Device = new RegisterPeer(bench.Peer, Serial))
+                    {
+                        bench.Device.Registers[4001] = 80;
+                        bench.Device.Nack.Add(4002);
+                        MainFormTests.Click(main, "loggerToolStripButton");
+                        bench.Form = Ui.Find<LoggerForm>();
+                        try
+                        {
+                            bench.Start();
+                            // Motor speed and Thrust (bits 0 and 1) at rate 100 on row 0, Motor temperature (bit 32) at rate 10 on row 1.
+                            Assert.Equal(new[] { Setup(0, 100, 0x03, 0), Setup(1, 10, 0, 0x01) }, FastPackets(bench.Device.Other, 0x1FF0400, 2));
+                            bench.Send(1, 1000, Bits(2.5f));
+                            bench.Send(0, 2000, 7, unchecked((uint)-5));
+                            bench.Send(1, 3000, Bits(-0.25f));
+                            // Another tool sets register 20 of a device (serial 0x000123) to 99.
+                            bench.Peer.SendFastPacket(0x09FF0340, new byte[] { 0x23, 0x01, 0x00, 0x02, 20, 0, 99, 0, 0, 0 });
+                            bench.Send(0, 4000, 8, 6);
+                            bench.Seen(4000);
+                            bench.Click("loggingToolStripButton");
 
-            bench.Start();
-            // Speed and Trim (bits 0 and 3) at rate 100 on row 0, Temp (bit 33) at rate 10 on row 1.
-            Assert.Equal(new[] { Setup(0, 100, 0x09, 0), Setup(1, 10, 0, 0x02) }, FastPackets(bench.Device.Other, 0x1FF0400, 2));
-            bench.Send(1, 1000, Bits(2.5f));
-            bench.Send(0, 2000, 7, unchecked((uint)-5));
-            bench.Send(1, 3000, Bits(-0.25f));
-            // Another tool sets register 20 of a device (serial 0x000123) to 99.
-            bench.Peer.SendFastPacket(0x09FF0340, new byte[] { 0x23, 0x01, 0x00, 0x02, 20, 0, 99, 0, 0, 0 });
-            bench.Send(0, 4000, 8, 6);
-            bench.Seen(4000);
-            bench.Click("loggingToolStripButton");
+                            Assert.Equal(new[] { Setup(0, 0, 0, 0), Setup(1, 0, 0, 0) }, FastPackets(bench.Device.Other, 0x1FF0400, 2));
+                        }
+                        finally { bench.Form.Close(); }
+                    }
+                }
+            }, messages: bench.Messages, userKey: "SAMPLE-SERVICE-KEY");
 
-            Assert.Equal(new[] { Setup(0, 0, 0, 0), Setup(1, 0, 0, 0) }, FastPackets(bench.Device.Other, 0x1FF0400, 2));
-            string zip = Assert.Single(Zips().Except(before));
-            Assert.StartsWith("Drive'SN" + Serial + "'Aurora'Trial'", Path.GetFileName(zip));
+            string zip = Assert.Single(Zips());
+            Assert.StartsWith("Sample Thruster Controller'SN" + Serial + "'Aurora'Trial'", Path.GetFileName(zip));
             Dictionary<string, string> files = ReadZip(zip);
-            Assert.Equal("Time,Speed,Trim,Temp\n2000,7,-5,2.5\n3000,7,-5,-0.25\n4000,8,6,-0.25\n",
+            Assert.Equal("Time,Motor speed,Thrust,Motor temperature\n2000,7,-5,2.5\n3000,7,-5,-0.25\n4000,8,6,-0.25\n",
                          files.Single(f => f.Key.EndsWith("_log.csv")).Value.Replace("\r", ""));
             string parameters = files.Single(f => f.Key.EndsWith("_parameters.txt")).Value;
-            Assert.Contains("10, Ratio: 1.5 x", parameters);
-            Assert.Contains("11, Hours: 1234 h", parameters);
-            Assert.Contains("12, Gear: Not available -", parameters);
+            Assert.Contains("4001, Max thrust: 80 %", parameters);
+            Assert.Contains("4002, Trim offset: Not available deg", parameters);
             Assert.Contains("Time: 3000, Serial Number: 291, Message Type: Set Regster, Register: 20, Register value(U32): 99",
                             files.Single(f => f.Key.EndsWith("_register trace.txt")).Value);
             Assert.False(Directory.Exists(DataFolder + "/Log"));
             Assert.Empty(bench.Messages);
-        });
+        }
 
         [Fact]
         public void BusValuesPickedInTheTreeAreLogged() => OnBench(bench =>
         {
-            string[] before = Zips();
             // The tank's Level is checked by the logger's BusData default; Capacity is picked here.
             TreeNode message = bench.Field<TreeView>("busListView").Nodes.Cast<TreeNode>().Single().Nodes[0];
             Assert.Equal(new[] { true, false }, message.Nodes.Cast<TreeNode>().Select(n => n.Checked));
@@ -254,7 +273,7 @@ namespace Dorlavio.Tests
             bench.Seen(3000);
             bench.Click("loggingToolStripButton");
 
-            Dictionary<string, string> files = ReadZip(Assert.Single(Zips().Except(before)));
+            Dictionary<string, string> files = ReadZip(Assert.Single(Zips()));
             Assert.Equal("Time,Volt,Tank.66051.Level,Tank.66051.Capacity\n2000,12,90,1500\n3000,13,95,1400\n",
                          files.Single(f => f.Key.EndsWith("_log.csv")).Value.Replace("\r", ""));
             Assert.Empty(bench.Messages);
@@ -263,7 +282,6 @@ namespace Dorlavio.Tests
         [Fact]
         public void LogEndsAfterFourSecondsWithoutData() => OnBench(bench =>
         {
-            string[] before = Zips();
             bench.Start();
             Assert.Single(FastPackets(bench.Device.Other, 0x1FF0400, 1));
             bench.Send(0, 1000, 1);
@@ -275,7 +293,7 @@ namespace Dorlavio.Tests
             Assert.InRange((DateTime.Now - last).TotalMilliseconds, 3500, 6000);
             Assert.Equal("Logging timeout error: Device connection lost", Assert.Single(bench.Messages));
             Assert.True(Ui.Pump(() => bench.Form.IsDisposed), "window not closed");
-            Assert.Contains("2000,2", ReadZip(Assert.Single(Zips().Except(before))).Single(f => f.Key.EndsWith("_log.csv")).Value);
+            Assert.Contains("2000,2", ReadZip(Assert.Single(Zips())).Single(f => f.Key.EndsWith("_log.csv")).Value);
             // No stop frames: the device is taken as gone.
             Assert.Empty(FastPackets(bench.Device.Other, 0x1FF0400, 1, 1000));
         });
@@ -348,10 +366,10 @@ namespace Dorlavio.Tests
         [Fact]
         public void UploadPutsTheLogsOnTheServer() => OnBench(bench =>
         {
-            string[] before = Zips();
+            SupportTests.StartServer();
             bench.Start();
             bench.Click("loggingToolStripButton");
-            string zip = Assert.Single(Zips().Except(before));
+            string zip = Assert.Single(Zips());
 
             bench.Click("uploadToolStripButton");
 

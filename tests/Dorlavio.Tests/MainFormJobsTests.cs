@@ -16,16 +16,39 @@ namespace Dorlavio.Tests
         /// <summary>
         /// The data bytes of a sample image's srec file.
         /// </summary>
-        static byte[] SampleImage(string file)
+        internal static byte[] SampleImage(string file)
         {
             return File.ReadAllLines(Path.Combine(Repo, "stubs/server/image", file)).Where(l => l.StartsWith("S1"))
                 .SelectMany(l => Enumerable.Range(0, (l.Length - 10) / 2).Select(i => System.Convert.ToByte(l.Substring(8 + 2 * i, 2), 16)))
                 .ToArray();
         }
 
-        static void Select(MainForm form, BusPeer peer, byte type, ushort firmware)
+        internal static void Select(MainForm form, BusPeer peer, byte type, ushort firmware)
         {
             Announce(peer, type, firmware);
+            SelectTheListedDevice(form);
+        }
+
+        /// <summary>
+        /// Plugs the window's dongle into peer's bus, where a device of this type and serial
+        /// announces itself, and selects it in the list.
+        /// </summary>
+        internal static void SelectOn(CanPeer peer, MainForm form, byte type, uint serial)
+        {
+            PlugInto(peer, form);
+            LoggerFormTests.Announce(peer, type, serial);
+            SelectTheListedDevice(form);
+        }
+
+        /// <summary>Plugs the window's dongle into peer's bus: Connect pressed twice (disconnect, connect).</summary>
+        internal static void PlugInto(CanPeer peer, MainForm form)
+        {
+            Click(form, "connectToolStripButton");
+            Click(form, "connectToolStripButton");
+        }
+
+        static void SelectTheListedDevice(MainForm form)
+        {
             Assert.True(Ui.Pump(() => Devices(form).Items.Count == 1));
             Devices(form).Items[0].Selected = true;
             Assert.True(Ui.Pump(() => Devices(form).DeviceIsSelected()));
@@ -125,11 +148,7 @@ namespace Dorlavio.Tests
             }, userKey: "SAMPLE-SERVICE-KEY");
         }
 
-        /// <summary>
-        /// Skipped for the reason CheckForUpdatesDownloadsANewerImageFile is: both ways first check
-        /// the update server, which times out now and then in the whole suite.
-        /// </summary>
-        [Fact(Skip = "Mono's HTTP requests to the stand-in server time out now and then in the whole suite")]
+        [Fact]
         public void DownloadManagerOpensFromItsMenuAndForADeviceUpgradedOutsideSLink()
         {
             WithMainForm((form, peer) =>

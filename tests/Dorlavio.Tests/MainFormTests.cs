@@ -21,7 +21,7 @@ namespace Dorlavio.Tests
         public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         static string Data => Directory.GetParent(Application.LocalUserAppDataPath).ToString();
         const string Www = "/tmp/dorlavio-www";
-        static readonly uint Serial = 0x012345;
+        internal const uint Serial = 0x012345;
 
         public static void StartUpdateServer()
         {
@@ -36,7 +36,7 @@ namespace Dorlavio.Tests
         /// file as an earlier download left it (withImage) or none, the served image version seen
         /// already, and the given user key; runs body once the start-up downloads are done.
         /// </summary>
-        static void WithMainForm(Action<MainForm, BusPeer> body, bool withImage = true, List<string> messages = null, string userKey = "", DialogResult boxAnswer = DialogResult.OK)
+        internal static void WithMainForm(Action<MainForm, BusPeer> body, bool withImage = true, List<string> messages = null, string userKey = "", DialogResult boxAnswer = DialogResult.OK)
         {
             messages = messages ?? new List<string>();
             StartUpdateServer();
@@ -66,7 +66,10 @@ namespace Dorlavio.Tests
                 }
                 finally
                 {
-                    // The closed window hears no more of the library's device events.
+                    // The closed window hears no more of the library's device events, and its
+                    // upload timer no longer pushes records beside later tests.
+                    if (opened != null)
+                        Ui.Field<System.Threading.Timer>(opened, "_uploadTimer").Dispose();
                     var handlers = (Delegate)typeof(Upgrade).GetField("DeviceChanged", System.Reflection.BindingFlags.NonPublic
                         | System.Reflection.BindingFlags.Static).GetValue(null);
                     foreach (Upgrade.DeviceChangedDelegate handler in handlers.GetInvocationList())
@@ -82,7 +85,7 @@ namespace Dorlavio.Tests
             return Ui.Field<ToolStripStatusLabel>(form, "imageStatusLabel").Text;
         }
 
-        static void Click(MainForm form, string item)
+        internal static void Click(MainForm form, string item)
         {
             Ui.Field<ToolStripItem>(form, item).PerformClick();
         }
@@ -112,12 +115,7 @@ namespace Dorlavio.Tests
             }, userKey: "SAMPLE-SERVICE-KEY");
         }
 
-        /// <summary>
-        /// Skipped: now and then, in the whole suite, the program's check of the update server (an
-        /// HTTP HEAD with a 2 s timeout) or its downloads time out against the stand-in server
-        /// under Mono, and the test fails; run alone it passes.
-        /// </summary>
-        [Fact(Skip = "Mono's HTTP requests to the stand-in server time out now and then in the whole suite")]
+        [Fact]
         public void CheckForUpdatesDownloadsANewerImageFile()
         {
             var messages = new List<string>();
@@ -201,6 +199,22 @@ namespace Dorlavio.Tests
                     Click(form, "enterUserKeyToolStripMenuItem");
                 }
                 Assert.Equal("Sample Technician : Sample Boatyard.", Ui.Field<Label>(form, "userLabel").Text);
+            });
+        }
+
+        [Fact]
+        public void AboutShowsTheProgramsNameAndVersion()
+        {
+            WithMainForm((form, peer) =>
+            {
+                string shown = null;
+                using (Ui.Answer<AboutBox1>(box =>
+                {
+                    shown = Ui.Field<Label>(box, "productNameLabel").Text + " " + Ui.Field<Label>(box, "versionLabel").Text;
+                    box.Close();
+                }))
+                    Click(form, "aboutToolStripMenuItem");
+                Assert.Equal("Dorlavio Version 1.0.0.0", shown);
             });
         }
 

@@ -23,6 +23,8 @@ namespace Dorlavio.Tests
         {
             var thread = new Thread(() =>
             {
+                // As Program.Main makes the window thread's context.
+                WindowThreadContext.Install();
                 foreach (Action work in Work.GetConsumingEnumerable())
                     work();
             }) { IsBackground = true };

@@ -29,7 +29,9 @@ namespace WelsaVik
             }
             catch (WebException e)
             {
-                return e.Response != null;
+                // An error answer is closed too, so its connection to the server is freed.
+                using (e.Response)
+                    return e.Response != null;
             }
             catch (Exception)
             {
