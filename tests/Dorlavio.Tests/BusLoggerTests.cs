@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
-using Microsoft.Win32;
-using WelsaVik;
 using Xunit;
 
 namespace Dorlavio.Tests

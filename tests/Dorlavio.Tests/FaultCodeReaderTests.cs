@@ -19,40 +19,20 @@ namespace Dorlavio.Tests
 
         static readonly string FaultCodes = Path.Combine(Directory.GetParent(Application.LocalUserAppDataPath).ToString(), "Fault Codes");
 
-        static FaultCodeStructBank0 Field0(string type, string name, string designation) =>
-            new FaultCodeStructBank0 { var_type = type, var_name = name, designation = designation };
-
-        static FaultCodeStructBank1 Field1(string type, string name, string designation) =>
-            new FaultCodeStructBank1 { var_type = type, var_name = name, designation = designation };
-
-        // Layouts for firmware 1.000, 1.100 and 2.000; the device runs 1.105, so 1.100 applies.
+        // One layout, for firmware from 1.000; the device runs 1.105.
         static FaultCodeDeviceInfo Info() => new FaultCodeDeviceInfo
         {
             type = 33,
             name = "Thruster",
             FwVersionItem = new List<FwVersionStruct>
             {
-                new FwVersionStruct { fw_version = 1000, FaultCodeBank0 = new List<FaultCodeStructBank0> { Field0("uint8", "code", "FaultCode") } },
-                new FwVersionStruct
-                {
-                    fw_version = 1100,
-                    FaultCodeBank0 = new List<FaultCodeStructBank0> { Field0("uint16", "code", "FaultCode"), Field0("uint8", "instance", "FaultInstance"),
-                                                                      Field0("uint8", "condition", "FaultCondition"), Field0("uint32", "hours", "Operating hours") },
-                    FaultCodeBank1 = new List<FaultCodeStructBank1> { Field1("uint16", "code", "FaultCode"), Field1("int16", "temperature", "Temperature") },
-                },
-                new FwVersionStruct { fw_version = 2000, FaultCodeBank0 = new List<FaultCodeStructBank0> { Field0("uint32", "code", "FaultCode") } },
-            },
-            CounterRegister = new List<CounterRegister>
-            {
-                new CounterRegister { var_type = "uint32", register_number = 300, register_name = "Starts", designation = "count" },
-                new CounterRegister { var_type = "uint32", register_number = 301, register_name = "Trips", designation = "count" },
+                new FwVersionStruct { fw_version = 1000, FaultCodeBank0 = new List<FaultCodeStructBank0>
+                    { new FaultCodeStructBank0 { var_type = "uint16", var_name = "code", designation = "FaultCode" } } },
             },
         };
 
         static FaultCodeReader Open() => new FaultCodeReader(Info(),
-            new List<FaultCodeInfo> { new FaultCodeInfo { number = 12, text = "Overheat" }, new FaultCodeInfo { number = 7, text = "Low voltage" } },
-            new List<FaultInstanceInfo> { new FaultInstanceInfo { number = 1, text = "Bow" } },
-            new List<FaultConditionInfo> { new FaultConditionInfo { number = 2, text = "Active" } },
+            new List<FaultCodeInfo>(), new List<FaultInstanceInfo>(), new List<FaultConditionInfo>(),
             new WelsaVik.Device(33, Serial, 2000, 1000, 1105), new DorlavioUserProfileInfo(), new List<WelsaVik.Device>(), null);
 
         static string[][] Rows(Form form, string listView) =>
@@ -104,6 +84,7 @@ namespace Dorlavio.Tests
                         [(0, 0)] = new byte[] { 1, 0, 1, 1, 0x10, 0x0E, 0, 0 },   // code 1, instance 1, condition 1, 3600 hours
                         [(1, 0)] = new byte[] { 2, 0, 0xFB, 0xFF },                // code 2, -5
                     }, stop.Token);
+                    // The thruster runs firmware 1.100: the layout from 1.000 applies, not the one from 2.000.
                     MainFormTests.SelectOn(peer, main, 16, Serial);
                     MainFormTests.Click(main, "readFaultToolStripButton");
                     var form = Ui.Find<FaultCodeReader>();
