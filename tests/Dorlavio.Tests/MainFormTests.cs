@@ -21,7 +21,7 @@ namespace Dorlavio.Tests
         public static readonly string Repo = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         static string Data => Directory.GetParent(Application.LocalUserAppDataPath).ToString();
         const string Www = "/tmp/dorlavio-www";
-        internal const uint Serial = 0x012345;
+        static readonly uint Serial = 0x012345;
 
         public static void StartUpdateServer()
         {
