@@ -78,11 +78,13 @@ namespace Dorlavio
         #endregion
         #region HandleFastPacketFunctionss
         /// <summary>
-        /// Clears the fastpacket list containing PGN information
+        /// Clears the fastpacket list containing PGN information, keeping the placeholder entry
+        /// with ID 0 that handleReceivedMsg returns for untracked frames
         /// </summary>
         public void ClearFastpacketList()
         {
             fast_packet_data.Clear();
+            fast_packet_data.Add(new FastPacketData());
         }
 
         /// <summary>
@@ -142,9 +144,9 @@ namespace Dorlavio
                             package.data = new Byte[num_of_msg_to_read];
                             package.msg_read = 0x01;
 
-                            // packet_ok was cleared at the top of the loop, so last_packet_ok
-                            // always ends up false here.
-                            if (package.packet_ok)
+                            // packet_ok was cleared at the top of the loop, so the state of
+                            // the previous message is read from the stored entry.
+                            if (fast_packet_data[i].packet_ok)
                             {
                                 package.last_packet_ok = true;
                             }

@@ -54,9 +54,8 @@ namespace Dorlavio
                 try
                 {
                     fileReader = File.OpenRead(fileAddress);
-                    // If the file cannot be read, newVersion keeps its earlier value, which is 0
-                    // on the first call, so a failed read can still differ from the current
-                    // version and offer the update.
+                    // If the file cannot be read, newVersion is taken as the current version, so
+                    // no update is offered.
                     versionXml = (DorlavioXMLImageVersion)serializer.Deserialize(fileReader);
                     newVersion = versionXml.version;
                     fileReader.Close();
@@ -64,6 +63,8 @@ namespace Dorlavio
                 catch (Exception ex)
                 {
                     Console.WriteLine("OpenFail1: " + ex.Message);
+                    fileReader?.Close();
+                    newVersion = currentVersion;
                 }
 
                 if (currentVersion != newVersion)
@@ -161,9 +162,8 @@ namespace Dorlavio
 
             // CreateSubKey opens the key, or creates it if it does not exist yet, so the read
             // below always has a key.
-            Rkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Dorlavio keys");
-
-            versionNumber = (String)Rkey.GetValue("version", "1");
+            using (Rkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Dorlavio keys"))
+                versionNumber = (String)Rkey.GetValue("version", "1");
 
             return versionNumber;
         }
@@ -172,9 +172,8 @@ namespace Dorlavio
         {
             Microsoft.Win32.RegistryKey Rkey;
 
-            Rkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Dorlavio keys");
-
-            Rkey.SetValue("version", key);
+            using (Rkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Dorlavio keys"))
+                Rkey.SetValue("version", key);
         }
     }
 }

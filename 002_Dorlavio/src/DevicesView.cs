@@ -420,7 +420,8 @@ namespace Dorlavio
                     if (this._selectedDevice == device)
                     {
                         this.UnsetSelectedDevice();
-                        this.SetSelectedDevice(GetSelectedDevice());
+                        if (DeviceIsSelected())
+                            this.SetSelectedDevice(GetSelectedDevice());
                     }
                 }
             }

@@ -362,9 +362,10 @@ namespace Dorlavio
                             // 1].
                             time = PGNdata[0];
 
-                            // Mark new data to log
+                            // Mark new data to log. A full table takes no new row, so the
+                            // full-buffer check below stops the logger.
                             if (time != last_time &&
-                                time > last_time)
+                                time > last_time && linenumber < MAXLINENUMBERSTOLOG)
                             {
                                 newTime = true;
                                 loggdata[linenumber, 0] = Convert.ToString(time);
@@ -377,14 +378,21 @@ namespace Dorlavio
 
                 // This check runs before anything is stored for the packet. When the table holds
                 // MAXLINENUMBERSTOLOG rows, a running logger is stopped through the form's read
-                // button handler, which saves the log. The return still goes through the finally
-                // block, so the mutex is released.
+                // button handler, which saves the log. That runs on the window thread, because it
+                // waits for this logger thread and takes the mutex held here; packets arriving
+                // before it runs find the logger stopped. The return still goes through the
+                // finally block, so the mutex is released.
                 if (linenumber == MAXLINENUMBERSTOLOG)
                 {
-                    if (loggerForm.GetLoggerStarted() == true)
-                        loggerForm.readButton_Click(null, null);
+                    loggerForm.BeginInvoke(new MethodInvoker(() =>
+                    {
+                        if (loggerForm.GetLoggerStarted() == true)
+                        {
+                            loggerForm.readButton_Click(null, null);
 
-                    MessageBox.Show("The log buffer is full, log is saved and logger is stopped");
+                            MessageBox.Show("The log buffer is full, log is saved and logger is stopped");
+                        }
+                    }));
                     return;
                 }
 
@@ -722,7 +730,7 @@ namespace Dorlavio
             try
             {
                 // There is room for at most 200 measurement channels in total. More than that
-                // throws and is caught below, leaving the header unset.
+                // throws, which is printed below and handed on to the caller.
                 int[] chnr_order_array = new int[200];
 
                 // More efficient way to not have to check the entire array
@@ -802,6 +810,7 @@ namespace Dorlavio
             catch (Exception e)
             {
                 Console.WriteLine("LogToFile Exception: " + e.Message + e.InnerException);
+                throw;
             }
             finally
             {

@@ -151,6 +151,8 @@ namespace Dorlavio
 
             canReceiveTimer.Interval = 4000;
             canReceiveTimer.Elapsed += OnTimedEvent;
+            // The timeout stops the log and closes the window, so it runs on the window thread.
+            canReceiveTimer.SynchronizingObject = this;
 
             hartbeatTimer.Elapsed += HartbeatEvent;
             // 1 ms makes the first heartbeat go out right away; HartbeatEvent then sets the
@@ -166,7 +168,10 @@ namespace Dorlavio
 
             // Go runs for about 100 ms with getInstance set, so instance replies it handles in
             // that window are added to busDevicesInstance. The device loop below reads that list
-            // to label each device's position. Clearing both flags afterwards ends the loop in Go.
+            // to label each device's position, once Go has ended. Clearing both flags afterwards
+            // ends the loop in Go, which detaches the queue again.
+            SetPGNFilters();
+            MessageSorter.AddModuleQueue(ModuleQueue);
             loggingStarted = true;
             getInstance = true;
             loggerThread = new Thread(Go);
@@ -176,8 +181,8 @@ namespace Dorlavio
             Thread.Sleep(100);
             loggingStarted = false;
             getInstance = false;
+            loggerThread.Join();
             canReceiveTimer.Enabled = false;
-            loggerThread.Join(100);
 
             busDevices = new List<BusDevices>();
             for (var c = 0; c < _sLinkDevices.Count; c++)
@@ -310,7 +315,7 @@ namespace Dorlavio
                                             // Extracts one little-endian bit field. Example:
                                             // startBit 12 and bitLength 10 give firstByte 1,
                                             // bitShift 4 and numberOfByte 2 (one, plus one because
-                                            // 10 > 8 - 4). Bytes 1 and 2 are joined, shifted right
+                                            // 4 + 10 > 8). Bytes 1 and 2 are joined, shifted right
                                             // by 4 and masked to 0x3FF.
                                             var firstByte    = filter.startBit / 8;
                                             var numberOfByte = filter.bitLength / 8;
@@ -319,11 +324,10 @@ namespace Dorlavio
                                             var bitLength = filter.bitLength;
 
                                             var bitShift = (int) filter.startBit % 8;
-                                            // The extra byte is added only when the length is not
-                                            // a whole number of bytes and the field runs past its
-                                            // first byte.
-                                            if (filter.bitLength % 8 > 0 &&
-                                                bitLength > 8 - bitShift)
+                                            // Bytes are added until they hold the shift and the
+                                            // field, so a field that starts mid-byte takes the byte
+                                            // its high bits run into.
+                                            while (bitShift + bitLength > 8 * numberOfByte)
                                                 numberOfByte += 1;
 
                                             // data holds a single field value, which populate_log
@@ -507,8 +511,7 @@ namespace Dorlavio
                                                     var bitLength = filter.bitLength;
 
                                                     var bitShift = (int) filter.startBit % 8;
-                                                    if (filter.bitLength % 8 > 0 &&
-                                                        bitLength > 8 - bitShift)
+                                                    while (bitShift + bitLength > 8 * numberOfByte)
                                                         numberOfByte += 1;
 
                                                     try
@@ -602,7 +605,7 @@ namespace Dorlavio
         }
 
         /// <summary>
-        /// Fires on a thread-pool thread after 4 s without logging data. If logging is running,
+        /// Fires on the window thread after 4 s without logging data. If logging is running,
         /// timeout makes the stop path show the connection-lost message and skip the device stop
         /// messages.
         /// </summary>
@@ -658,11 +661,13 @@ namespace Dorlavio
                 if (string.Compare(selected_string, logger_device_info.DefaultSetupInfo[i].DefaultName) == 0)
                     break;
 
-            // All channel boxes are cleared before the preset's channels are checked.
-            for (var j = 0; j < logger_device_info.ChannelInfo.Length; j++) check_box[j].Checked = false;
+            // All channel boxes are cleared before the preset's channels are checked. Channels
+            // past the 81st have no box.
+            for (var j = 0; j < logger_device_info.ChannelInfo.Length; j++) if (check_box[j] != null) check_box[j].Checked = false;
 
             for (var j = 0; j < logger_device_info.DefaultSetupInfo[i].Value.Length; j++)
-                check_box[logger_device_info.DefaultSetupInfo[i].Value[j]].Checked = true;
+                if (check_box[logger_device_info.DefaultSetupInfo[i].Value[j]] != null)
+                    check_box[logger_device_info.DefaultSetupInfo[i].Value[j]].Checked = true;
         }
 
         /// <summary>
@@ -727,7 +732,7 @@ namespace Dorlavio
                     uploadToolStripButton.Enabled = false;
                     parameterToolStripButton.Enabled = false;
 
-                    for (var i = 0; i < logger_device_info.ChannelInfo.Length; i++) check_box[i].Enabled = false;
+                    for (var i = 0; i < logger_device_info.ChannelInfo.Length; i++) if (check_box[i] != null) check_box[i].Enabled = false;
 
                     graphBox.Enabled = false;
 
@@ -811,6 +816,8 @@ namespace Dorlavio
                                                         added_channel = true;
                                                         break;
                                                     }
+
+                                                if (added_channel) break;
                                             }
                                             else if (data_log_2darray[z, 0] == -1)
                                             {
@@ -872,7 +879,7 @@ namespace Dorlavio
                             // Must be set before the thread starts, or Go's loop exits at once.
                             loggingStarted = true;
                             log_to_file.start(metaDataForm.BoatName, metaDataForm.Purpose,
-                                              DateTime.Now.ToString("dd.MM.yyyy hh.mm.ss"));
+                                              DateTime.Now.ToString("dd.MM.yyyy HH.mm.ss"));
                             loggerThread = new Thread(Go);
                             loggerThread.IsBackground = true;
                             loggerThread.Name = "Logger Thread";
@@ -948,8 +955,10 @@ namespace Dorlavio
                         else
                         {
                             // loggingStarted is still false here, so calling readButton_Click
-                            // again opens the start dialog for another try.
+                            // again opens the start dialog for another try, with the bus values
+                            // picked anew.
                             MessageBox.Show("Setup failed, Pleas try to restart logging....");
+                            busDeviceFilter.Clear();
                             readButton_Click(null, null);
                         }
                     }
@@ -966,6 +975,7 @@ namespace Dorlavio
 
                         for (var i = 0; i < logger_device_info.ChannelInfo.Length; i++)
                         {
+                            if (check_box[i] == null) continue;
                             check_box[i].Enabled = true;
                             check_box[i].Checked = false;
                         }
@@ -1010,8 +1020,7 @@ namespace Dorlavio
 
 
                 canReceiveTimer.Enabled = false;
-                // This path can run on the timer thread from OnTimedEvent, so control updates go
-                // through Invoke.
+                // Control updates go through Invoke, which runs them at once on the window thread.
                 Invoke((MethodInvoker) delegate
                 {
                     if (log_to_file.stop()) setStoreSuccessLabel("Log stored successfully.", true, Color.DarkGreen);
@@ -1025,7 +1034,8 @@ namespace Dorlavio
                 Invoke((MethodInvoker) delegate { showGraphtoolStripButton.Visible = false; });
 
                 for (var i = 0; i < logger_device_info.ChannelInfo.Length; i++)
-                    Invoke((MethodInvoker) delegate { check_box[i].Enabled = true; });
+                    if (check_box[i] != null)
+                        Invoke((MethodInvoker) delegate { check_box[i].Enabled = true; });
 
 
                 Invoke((MethodInvoker) delegate { graphBox.Enabled = true; });
@@ -1119,7 +1129,7 @@ namespace Dorlavio
                         loggerParameterRead = new ParameterReader(logger_device_info, serial_number);
 
                     loggerParameterRead.SetupParameterReader(metaDataForm.BoatName, metaDataForm.Purpose,
-                                                             DateTime.Now.ToString("dd.MM.yyyy hh.mm.ss"), device,
+                                                             DateTime.Now.ToString("dd.MM.yyyy HH.mm.ss"), device,
                                                              userProfileInfo, "\\Read log\\");
 
                     loggerParameterRead.LoggerGetParameters();
@@ -1188,7 +1198,7 @@ namespace Dorlavio
             }
             else
             {
-                logFiles = null;
+                logFiles = new string[0];
             }
 
             if (Directory.Exists(currentDir + "//Read log//"))
@@ -1198,7 +1208,7 @@ namespace Dorlavio
             }
             else
             {
-                readLogFiles = null;
+                readLogFiles = new string[0];
             }
 
             if (Directory.Exists(currentDir + "//Fault Codes//"))
@@ -1208,7 +1218,7 @@ namespace Dorlavio
             }
             else
             {
-                faultCodeFiles = null;
+                faultCodeFiles = new string[0];
             }
 
             if (fileCount > 0)
@@ -1290,7 +1300,7 @@ namespace Dorlavio
                 upload.Dispose();
             }
 
-            if (failCount == 3)
+            if (failCount > 0)
             {
                 MessageBox.Show("Failed to upload check internet connection");
             }
@@ -1544,11 +1554,14 @@ namespace Dorlavio
 
         /// <summary>
         /// Registered in InitializeComponent, so it runs before LoggerForm_Closing, which the
-        /// constructor subscribes later. It detaches the queues, stops the heartbeat and closes the
-        /// graph before stopping the logger thread.
+        /// constructor subscribes later. It stops and saves a running log, as LoggerForm_Closing
+        /// would, before Stop clears the running flag; then it detaches the queues, stops the
+        /// heartbeat and closes the graph before stopping the logger thread.
         /// </summary>
         private void LoggerForm_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (loggingStarted) readButton_Click(null, null);
+
             MessageSorter.RemoveModuleQueue(ModuleQueue);
 
             if (hartbeatTimer != null)

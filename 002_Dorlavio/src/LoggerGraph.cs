@@ -83,10 +83,18 @@ namespace Dorlavio
         /// <summary>
         /// Called for each new log line. Column 0 of data holds time in ms, and columns 1 and up
         /// hold the channels named in header_list and unit_list. The first call sizes checkboxes,
-        /// curves and the list from these lengths, so later calls need the same layout.
+        /// curves and the list from these lengths, so later calls need the same layout. A call
+        /// from the logger thread is posted to the window thread, which paints the curves, without
+        /// waiting: the logger thread holds the log's lock, which the window thread takes to stop
+        /// the log.
         /// </summary>
         public void PopulateGraph(string[,] data, List<string> header_list, int lineNumber, List<string> unit_list)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<string[,], List<string>, int, List<string>>(PopulateGraph), data, header_list, lineNumber, unit_list);
+                return;
+            }
             loggdata = data;
             headerArray = header_list.ToArray();
             unitArray = unit_list.ToArray();
@@ -105,7 +113,8 @@ namespace Dorlavio
                 lastUnitArray = unit_list.ToArray();
             }
 
-            if (updateAxis)
+            // The curves are made on the first call even while paused, as the check boxes are.
+            if (updateAxis || startup)
             {
                 for (int i = 1; i < loggdata.GetLength(1); i++)
                 {
@@ -376,7 +385,8 @@ namespace Dorlavio
 
         /// <summary>
         /// Pausing stops points and list updates only; scaling and redraws keep running. Lines
-        /// logged while paused are never plotted.
+        /// logged while paused are never plotted, but for the first line, which the curves are
+        /// made from.
         /// </summary>
         private void pauseToolStripButton_Click(object sender, EventArgs e)
         {
@@ -585,8 +595,7 @@ namespace Dorlavio
                 }
                 // lastAverageArray starts at -1 per channel, so the first real average differs
                 // from it and gets written. After that the list is only touched when the value
-                // changes. The text is posted to the UI thread without waiting: the logger thread
-                // runs this holding the log's lock, which the UI thread takes to stop the log.
+                // changes. The text is posted to the UI thread without waiting.
                 if (lastAverageArray[(index - 1)] != average)
                 {                                                                                                                               //Only update if smaple new value
                     lastAverageArray[(index - 1)] = average;

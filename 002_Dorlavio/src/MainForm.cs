@@ -908,6 +908,10 @@ namespace Dorlavio
                                 upgradeBootloader(upgradeDevice);
                                 successfullUpgrade = true;
                             }
+                            else
+                            {
+                                successfullUpgrade = false;
+                            }
                         }
                         else
                         {
@@ -986,6 +990,10 @@ namespace Dorlavio
                         this.Enabled = true;
                     }
                 }
+                else
+                {
+                    successfullUpgrade = false;
+                }
                 this.Enabled = true;
                 return successfullUpgrade;
             }
@@ -1017,6 +1025,9 @@ namespace Dorlavio
 
         private void startImageDownload()
         {
+            // The client takes one download at a time.
+            if (fileDownloadClient.IsBusy)
+                return;
 
             imageStatusLabel.Text = "Downloading Image File";
             downloadProgressBar.Visible = true;
@@ -1152,6 +1163,10 @@ namespace Dorlavio
 
         private void enterUserKeyToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            // Without a profile, as after a start with no connection and no stored profile, the key
+            // is looked up in an empty one.
+            if (_userProfileInfo == null)
+                _userProfileInfo = new DorlavioUserProfileInfo();
             EnterUserKeyForm userKeyForm = new EnterUserKeyForm(_userProfileInfo);
             userKeyForm.ShowDialog();
 
@@ -1331,7 +1346,7 @@ namespace Dorlavio
 
                 loggerToolStripButton.Enabled = false;
 
-                SetThreadExecutionState(ES_CONTINUOUS);
+                SetThreadExecutionState(ES_CONTINUOUS | ES_SYSTEM_REQUIRED);
             }
         }
 #region------------upload data---------------------------
@@ -1582,7 +1597,7 @@ namespace Dorlavio
 
         private void openUserSif(String fileName)
         {
-            ZipFile tempSif = new ZipFile(new FileStream(fileName, FileMode.Open, FileAccess.Read));
+            using ZipFile tempSif = new ZipFile(new FileStream(fileName, FileMode.Open, FileAccess.Read));
             tempSif.Password = "<user-profile-archive-password>";
             tempSif.IsStreamOwner = true;
             DorlavioXmlUserProfileData tempUserProfileInfo = null;

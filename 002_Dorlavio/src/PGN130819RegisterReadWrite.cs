@@ -140,9 +140,14 @@ namespace Dorlavio
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
+            // The buffer is read under the lock that populate appends under.
+            mutexLock.WaitOne();
+            string trace = stringBuild.ToString();
+            mutexLock.ReleaseMutex();
+
             // Opens without append, so an existing file with the same name is replaced.
             using (StreamWriter file = new StreamWriter(logPath))
-                file.Write(stringBuild.ToString());
+                file.Write(trace);
         }
     }
 }

@@ -24,8 +24,10 @@ namespace Dorlavio
         private string logPath;
         private string logFileName;
 
-        private bool readNextParameter;
-        private bool readParameters;
+        // Set and read by the reading loop, ReadCan and the timer, each on its own thread.
+        private volatile bool readNextParameter;
+        private volatile bool readParameters;
+        private DateTime requestSent;
 
         private int parameterIndex;
         private int nrOffMessagesLost;
@@ -110,11 +112,12 @@ namespace Dorlavio
             readParameters = true;
             nrOffMessagesLost = 0;
             parameterIndex = 0;
-            // This loop busy-waits on the calling thread until every register has been sent and
-            // either answered or given up on. The ReadCan thread and the timer hand control back
-            // by setting readNextParameter to true.
+            // This loop waits on the calling thread, sleeping 1 ms a pass, until every register
+            // has been sent and either answered or given up on. The ReadCan thread and the timer
+            // hand control back by setting readNextParameter to true.
             while (readParameters)
             {
+                Thread.Sleep(1);
 
                 if (readNextParameter == true)
                 {
@@ -130,13 +133,19 @@ namespace Dorlavio
                         }
                         fast_packet_handler.SendFastPacketMessagePGN130819(serial_number, 0, currentParameterNumber, 0);
                         // The index is advanced right after sending, so the reply handler and the
-                        // timer both refer to the register in flight as parameterIndex - 1.
+                        // timer both refer to the register in flight as parameterIndex - 1. The
+                        // lock keeps them from acting on a request half armed.
+                        mutexLock.WaitOne();
                         parameterIndex++;
                         readNextParameter = false;
                         // This arms the 50 ms reply timeout. It is disarmed when a matching reply
                         // arrives, or in OnTimedEvent when it fires.
                         canReceiveTimer.Enabled = true;
+                        requestSent = DateTime.UtcNow;
+                        mutexLock.ReleaseMutex();
                         progressBar.PerformStep();
+                        // The bar is repainted here, as this thread's messages wait for the loop.
+                        progressBar.Refresh();
                     }
                     else
                     {
@@ -183,7 +192,11 @@ namespace Dorlavio
                                     // Bytes 4 and 5 hold the register number, little-endian, and
                                     // it is compared with the 16-bit currentParameterNumber.
                                     int fast_packet_number = fast_packet_msg.data[4] + (fast_packet_msg.data[5] << 8);
-                                    if (command == 1 && serial_number == this.serial_number && fast_packet_number == this.currentParameterNumber)
+                                    // Under the lock, so a timeout handled meanwhile, or the next
+                                    // request, is seen and the reply is not logged twice or under
+                                    // another register.
+                                    mutexLock.WaitOne();
+                                    if (!readNextParameter && command == 1 && serial_number == this.serial_number && fast_packet_number == this.currentParameterNumber)
                                     {
                                         // The timeout is stopped before decoding, so a slow decode
                                         // cannot trigger a resend of a register that was already
@@ -209,6 +222,7 @@ namespace Dorlavio
                                         // retrying.
                                         readNextParameter = true;
                                     }
+                                    mutexLock.ReleaseMutex();
                                 }
                                 catch (Exception ex)
                                 {
@@ -442,10 +456,18 @@ namespace Dorlavio
         /// <summary>
         /// This runs on a timer thread when no matching reply arrives within 50 ms. The queue is
         /// cleared first, so late replies to the old request are not taken as answers to the
-        /// resend.
+        /// resend. A tick that was already queued when a reply disarmed the timer, or when the
+        /// next request armed it again, finds its request answered or under 50 ms old and is
+        /// dropped.
         /// </summary>
         private void OnTimedEvent(Object source, System.Timers.ElapsedEventArgs e)
         {
+            mutexLock.WaitOne();
+            if (readNextParameter || DateTime.UtcNow - requestSent < TimeSpan.FromMilliseconds(canReceiveTimer.Interval))
+            {
+                mutexLock.ReleaseMutex();
+                return;
+            }
             ModuleQueue.ClearFastPacketQueue();
             canReceiveTimer.Enabled = false;
             nrOffMessagesLost++;
@@ -475,6 +497,7 @@ namespace Dorlavio
                 // writes the text out as soon as it sees this.
                 readNextParameter = true;
             }
+            mutexLock.ReleaseMutex();
         }
         public string getLogName()
         {

@@ -65,6 +65,8 @@ namespace SifManagement
 			set;
 		}
 
+		private string schemaText;
+
 		public ContentValidator()
 			: this( "dorlavio-2.0", new StringReader( WelsaVik.Properties.Resources.content_xsd ) )
 		{
@@ -82,9 +84,13 @@ namespace SifManagement
 			bool parseOk = true;
 			bool schemaOk = true;
 
+			// ContentSchema is read to its end once and its text kept, so every Validate reads the
+			// schema from the start.
+			schemaText = schemaText ?? ContentSchema.ReadToEnd();
+
 			// Schema errors only clear schemaOk and throw nothing, so the check after the settings
 			// is what stops a bad schema.
-			XmlSchema schema = XmlSchema.Read( ContentSchema, ( object sender, ValidationEventArgs e ) =>
+			XmlSchema schema = XmlSchema.Read( new StringReader( schemaText ), ( object sender, ValidationEventArgs e ) =>
 			{
 				if ( e.Severity == XmlSeverityType.Error )
 					schemaOk = false;
@@ -92,9 +98,9 @@ namespace SifManagement
 
 			XmlReaderSettings settings = new XmlReaderSettings();
 			settings.ValidationType = ValidationType.Schema;
-			// ContentSchema is read on each Validate, so a second call on the same reader starts
-			// at its end.
-			settings.Schemas.Add( schema );
+			// A schema with errors is not added, as adding it would throw before the check below.
+			if ( schemaOk )
+				settings.Schemas.Add( schema );
 
 			if ( !schemaOk )
 			{

@@ -90,6 +90,9 @@ namespace SifManagement {
                     contentName = "4";
                     contentEntry = zipFile.GetEntry("content4.xml");
                     MessageBox.Show("S-Link Programmer Version file not found. Download S-Link Programmer from the Dorlavio website.");
+                    if (contentEntry is null) {
+                        throw new FileNotFoundException("Content file not found");
+                    }
                 }
 
                 ZipEntry customBuildEntry = zipFile.GetEntry("SpecialPurposeFirmware.xml");

@@ -8,6 +8,6 @@ namespace WelsaVik {
         public CanException(string message, Exception inner) : base(message, inner) { }
         protected CanException(
           System.Runtime.Serialization.SerializationInfo info,
-          System.Runtime.Serialization.StreamingContext context) { }
+          System.Runtime.Serialization.StreamingContext context) : base(info, context) { }
     }
 }

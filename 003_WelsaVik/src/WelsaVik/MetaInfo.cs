@@ -255,6 +255,7 @@ namespace WelsaVik
 
             // The backup is taken after all firmware is read, so resetFirmware returns to the
             // package as loaded and drops later edits to Firmwares.
+            FirmwaresBackup.Clear();
             foreach (var imp in this.Firmwares)
             {
                 FirmwaresBackup.Add(imp.DeepClone());

@@ -43,7 +43,7 @@ namespace WelsaVik
 
         public static bool operator ==(SerialNumber a, SerialNumber b)
         {
-            return a.Equals(b);
+            return a is null ? b is null : a.Equals(b);
         }
         public static bool operator !=(SerialNumber a, SerialNumber b)
         {

@@ -223,9 +223,10 @@ namespace WelsaVik
 				}
 				if (recordType == 0x02)
 				{
-					// Types 02 to 05 all load the upper address word as 4 hex digits shifted left
-					// by 16. Start-address records therefore also change addressOffset.
-					addressOffset = (uint.Parse(s.Substring(9, 4), System.Globalization.NumberStyles.AllowHexSpecifier) << 16);
+					// Type 02 holds a segment, which counts in 16-byte steps; types 03 to 05 load
+					// the upper address word as 4 hex digits shifted left by 16. Start-address
+					// records therefore also change addressOffset.
+					addressOffset = (uint.Parse(s.Substring(9, 4), System.Globalization.NumberStyles.AllowHexSpecifier) << 4);
 					return;
 				}
 				if (recordType == 0x03)

@@ -65,10 +65,10 @@ namespace WelsaVik
         public static SifVersion FromString(String s)
         {
             //remove spaces
-            s.Trim();
+            s = s.Trim();
 
             //verify format of string
-            if (!Regex.IsMatch(s, @"\d+\.\d+"))
+            if (!Regex.IsMatch(s, @"^\d+\.\d+$"))
                 throw new ArgumentException($"Input string invalid.", s);
 
             //split the string into tokens
@@ -135,12 +135,12 @@ namespace WelsaVik
 
         public override int GetHashCode()
         {
-            return _major << 16 & _minor;
+            return _major << 16 | _minor;
         }
 
         public static bool operator ==(SifVersion a, SifVersion b)
         {
-            return a.Equals(b);
+            return a is null ? b is null : a.Equals(b);
         }
         public static bool operator !=(SifVersion a, SifVersion b)
         {

@@ -23,8 +23,8 @@ namespace WelsaVik
             finished = new AutoResetEvent(false);
             thread = new Thread(thread_DoWork);
             thread.Name = "SyncUpgrader Thread";
-            // The handler is attached to a static event and is never removed. Every instance built
-            // stays subscribed and sets its own Success and Result on every later completion.
+            // The handler is attached to a static event and removed once the upgrade it waits
+            // for has completed.
             Upgrade.UpgradeComplete += whenFinished;
         }
 
@@ -34,6 +34,7 @@ namespace WelsaVik
             // This blocks the caller until some UpgradeComplete event fires. If none is raised, it
             // waits forever.
             finished.WaitOne();
+            Upgrade.UpgradeComplete -= whenFinished;
         }
         private void whenFinished(object source, UpgradeCompleteEventArgs args)
         {

@@ -154,10 +154,13 @@ namespace WelsaVik
 
         public static void clearAllDevices()
         {
+            // Each entry goes with its timer, so it is not listed after this nor removed again.
             foreach (DeviceStuff item in localStorage.Values)
             {
+                item.Timeout.Stop();
                 DeviceChanged(WhatHappened.REMOVED, item.Data);
             }
+            localStorage.Clear();
         }
 
 
@@ -323,6 +326,7 @@ namespace WelsaVik
             }
             catch (Exception)
             {
+                lastUpgradeResult = UpgradeResult.MISSING_FILE;
                 return false;
             }
         }
@@ -654,29 +658,30 @@ namespace WelsaVik
                 // Name frames only fill in details of devices that are already known; frames for
                 // unknown ids are dropped and never add a device.
                 ulong nameId;
+                DeviceStuff named;
                 switch (msg.ID & SLINK_ID_BASE_NAME_MESSAGE_MASK)
                 {
                     case SLINK_ID_BASE_NAME_MESSAGE_INFO_ID:
                         nameId = nameMessageDeviceId(msg);
-                        if (localStorage.ContainsKey(nameId) == true)
-                            localStorage[nameId].Data.updateDeviceInfoString(new Device(0, 0, 0, msg.Data), msg.Data);
+                        if (localStorage.TryGetValue(nameId, out named) == true)
+                            named.Data.updateDeviceInfoString(new Device(0, 0, 0, msg.Data), msg.Data);
                         break;
                     case SLINK_ID_BASE_NAME_MESSAGE_PRODUCT_NAME_ID:
                         nameId = nameMessageDeviceId(msg);
-                        if (localStorage.ContainsKey(nameId) == true)
-                            localStorage[nameId].Data.updateProductNameString(new Device(0, 0, 0, msg.Data), msg.Data);
+                        if (localStorage.TryGetValue(nameId, out named) == true)
+                            named.Data.updateProductNameString(new Device(0, 0, 0, msg.Data), msg.Data);
                         break;
                     case SLINK_ID_BASE_NAME_MESSAGE_SERIAL_NUMBER_ID:
                         nameId = nameMessageDeviceId(msg);
-                        if (localStorage.ContainsKey(nameId) == true)
-                            localStorage[nameId].Data.updateSerialNumberString(new Device(0, 0, 0, msg.Data), msg.Data);
+                        if (localStorage.TryGetValue(nameId, out named) == true)
+                            named.Data.updateSerialNumberString(new Device(0, 0, 0, msg.Data), msg.Data);
                         break;
                     case SLINK_ID_BASE_NAME_MESSAGE_INSTANCE_ID:
                         nameId = nameMessageDeviceId(msg);
-                        if (localStorage.ContainsKey(nameId) == true)
+                        if (localStorage.TryGetValue(nameId, out named) == true)
                         {
-                            localStorage[nameId].Data.updateInstance(msg.Data[3]);
-                            localStorage[nameId].Data.updateDeviceOptions(msg.Data[4]);
+                            named.Data.updateInstance(msg.Data[3]);
+                            named.Data.updateDeviceOptions(msg.Data[4]);
                         }
                         break;
                     default:
@@ -687,22 +692,24 @@ namespace WelsaVik
 
             // The lock keeps the check, update and add sequence from interleaving if this method
             // runs on more than one thread. The ConcurrentDictionary only protects single
-            // operations, and the timeout removal handler does not take the lock.
+            // operations, and the timeout removal handler does not take the lock, so the entry is
+            // looked up once and used from there.
             lock (localStorage)
             {
-                if (localStorage.ContainsKey(Id) == true)
+                DeviceStuff stored;
+                if (localStorage.TryGetValue(Id, out stored) == true)
                 {
                     // The timer is stopped and restarted around each update, so a device is only
                     // removed after deviceTimeout ms without any announcement.
-                    localStorage[Id].Timeout.Stop();
-                    localStorage[Id].Data.Update(newDevice);
-                    localStorage[Id].Timeout.Start();
+                    stored.Timeout.Stop();
+                    stored.Data.Update(newDevice);
+                    stored.Timeout.Start();
                     // CHANGED is raised only when Update marked a real change, and the flag is
                     // cleared so the same change is not reported twice.
-                    if (localStorage[Id].Data.updated == true)
+                    if (stored.Data.updated == true)
                     {
-                        DeviceChanged(WhatHappened.CHANGED, localStorage[Id].Data);
-                        localStorage[Id].Data.updated = false;
+                        DeviceChanged(WhatHappened.CHANGED, stored.Data);
+                        stored.Data.updated = false;
                     }
                 }
                 else
@@ -847,7 +854,15 @@ namespace WelsaVik
 
         private static void upgradeWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            UpgradeComplete(null, e.Result as UpgradeCompleteEventArgs); // notify GUI 
+            // Result throws when the worker threw, so that ends as a failed upgrade, with what the
+            // worker paused resumed as its own end does.
+            if (e.Error != null)
+            {
+                localStorage.Clear();
+                statusThread.Resume();
+                ResumeSearch();
+            }
+            UpgradeComplete(null, e.Error != null ? new UpgradeCompleteEventArgs(false) : e.Result as UpgradeCompleteEventArgs); // notify GUI 
         }
         private static void upgradeWorker_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -943,7 +958,9 @@ namespace WelsaVik
             TCLightMsg inMsg;
              UpgradeStateInternal state = UpgradeStateInternal.waitNodeReady;
             ushort devFw = device.FirmwareVersion.ToUInt16();
-            ushort availableUpgradeFw = metaInfo.AvailableFirmware(device).Version.ToUInt16();
+            // A device the package lists no firmware for, as for a bootloader alone, selects with
+            // the version for none.
+            ushort availableUpgradeFw = (metaInfo.AvailableFirmware(device)?.Version ?? SifVersion.Unavailable).ToUInt16();
 
             ushort NumMsgInDataBlock = 256;
             ushort NumDataBlockLimit = 0;
@@ -1088,6 +1105,10 @@ namespace WelsaVik
                                 else if (inMsg.Data[0] == 255)
                                 {
                                     // abort
+                                    if (baudRate != 250)
+                                    {
+                                        changeBaudRate(250);
+                                    }
                                     return UpgradeResult.DEVICE_NACK; // device aborted upgrade
                                 }
                                 else if (inMsg.Data[0] > 0)
@@ -1124,7 +1145,13 @@ namespace WelsaVik
                                 {
                                     // Send more data
                                     if (img.data.Count == totalMsgSent)
+                                    {
+                                        if (baudRate != 250)
+                                        {
+                                            changeBaudRate(250);
+                                        }
                                         return UpgradeResult.COUNT_MISMATCH;
+                                    }
                                     if (NumDataBlockLimit > 0)
                                     {
                                         
@@ -1170,6 +1197,10 @@ namespace WelsaVik
                                     }
                                     else
                                     {
+                                        if (baudRate != 250)
+                                        {
+                                            changeBaudRate(250);
+                                        }
                                         return UpgradeResult.INCOMPLETE_TRANSFER; // message count does not match image size
                                     }
                                     updateProgress(worker, img.data.Count, (int)totalMsgSent, UpgradeState.TransferEnd);
@@ -1221,6 +1252,10 @@ namespace WelsaVik
                                     }
                                     catch
                                     {
+                                        if (baudRate != 250)
+                                        {
+                                            changeBaudRate(250);
+                                        }
                                         return UpgradeResult.COUNT_MISMATCH;
                                     }
                                     // Going back to waitComOpen reuses the whole open, start, data
@@ -1246,6 +1281,10 @@ namespace WelsaVik
                 }
             }
             // Reached only when cancellation was requested through the worker.
+            if (baudRate != 250)
+            {
+                changeBaudRate(250);
+            }
             return UpgradeResult.CANCELLED; // user interrupted upgrade
         }
         private bool IsUpgradeMessage(uint ID)
