@@ -115,17 +115,21 @@ namespace Dorlavio.Tests.Library
         }
 
         /// <summary>Sets the image file, connects, announces the pump and runs the upgrade with a fake pump.</summary>
-        static (bool ok, FakeDevice pump, BusPeer bus) RunUpgrade(string sif, byte programStartAnswer, params byte[] packages)
+        static (bool ok, FakeDevice pump, BusPeer bus) RunUpgrade(string sif, byte programStartAnswer, params byte[] packages) =>
+            RunUpgrade(sif, programStartAnswer, 250, packages);
+
+        /// <summary>The same at baudRate, the pump taking 500 kbit/s.</summary>
+        static (bool ok, FakeDevice pump, BusPeer bus) RunUpgrade(string sif, byte programStartAnswer, ushort baudRate, params byte[] packages)
         {
             Upgrade.SetSifFile(sif);
             var bus = BusPeer.Connect();
             try
             {
                 WelsaVik.Device device = bus.Discover(Sif.Type, Sif.Hw, Sif.Serial, 1100);
-                var pump = new FakeDevice(bus, Sif.Type, Sif.Hw, Sif.Serial, programStartAnswer);
+                var pump = new FakeDevice(bus, Sif.Type, Sif.Hw, Sif.Serial, programStartAnswer) { Speed = 1 };
                 foreach (byte id in packages)
                     pump.Packages.Enqueue(id);
-                return (FakeDevice.Run(device), pump, bus);
+                return (FakeDevice.Run(device, baudRate), pump, bus);
             }
             catch
             {
@@ -147,19 +151,25 @@ namespace Dorlavio.Tests.Library
                 var sent = Assert.Single(pump.Transfers);
                 Assert.Equal((0x08004000u, 0x08004000u + 3000), (sent.Begin, sent.End));
                 Assert.Equal(image, sent.Data);
+                // The blocking upgrade no longer waits for later upgrades' ends.
+                var ends = (Delegate)typeof(Upgrade).GetField("UpgradeComplete", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                Assert.DoesNotContain(ends.GetInvocationList(), handler => handler.Target?.GetType().Name == "SyncUpgrader");
             }
         }
 
-        [Fact]
-        public void NackedProgramStartFails()
+        [Theory]
+        [InlineData(250)]
+        [InlineData(500)] // the bus goes back to 250 kbit/s after each attempt
+        public void NackedProgramStartFails(ushort baudRate)
         {
-            var (ok, pump, bus) = RunUpgrade(Sif.Image(Sif.Firmware("fw.srec", "srec"), ("fw.srec", Sif.Srec(0x08004000, Sif.Bytes(64, 4)))), 0xFF);
+            var (ok, pump, bus) = RunUpgrade(Sif.Image(Sif.Firmware("fw.srec", "srec"), ("fw.srec", Sif.Srec(0x08004000, Sif.Bytes(64, 4)))), 0xFF, baudRate);
             using (bus)
             {
                 Assert.False(ok);
                 Assert.Equal(UpgradeResult.DEVICE_NACK, Upgrade.GetLastUpgradeStatus());
                 Assert.Equal(2, pump.Transfers.Count); // tried once more
                 bus.WaitFor(f => f.Is(0x007) && f.Data.SequenceEqual(CanFrame.DeviceId(Sif.Type, Sif.Hw, Sif.Serial))); // told to abort
+                Assert.Equal(Baudrates.BAUD_250K, SLink.defaultBaudRate);
             }
         }
 

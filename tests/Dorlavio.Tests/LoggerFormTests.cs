@@ -42,11 +42,12 @@ namespace Dorlavio.Tests
             + "</Parameters><BusData><BusDataDefault><DeviceId>41</DeviceId><BusDefaultValues><BusValueName>Level</BusValueName></BusDefaultValues></BusDataDefault></BusData>"
             + "</DeviceInfo></Devices></DorlavioLogger>";
 
-        // A tank (type 41) sends its level and capacity in PGN 127505.
+        // A tank (type 41) sends its level, capacity and status in PGN 127505.
         const string BusData = "{\"SLinkDevices\":[{\"DeviceType\":41,\"DeviceName\":\"Tank\",\"PGNMessages\":[{\"PGNID\":127505,\"NotNMEA2000\":false,"
             + "\"FastPacket\":false,\"UseIndexFilter\":false,\"IndexFilterID\":0,\"PGNData\":["
             + "{\"DataName\":\"Level\",\"DataType\":\"uint16\",\"Unit\":\"%\",\"StartBit\":8,\"BitFieldSize\":16,\"Resolution\":0.5,\"offset\":-10},"
-            + "{\"DataName\":\"Capacity\",\"DataType\":\"uint32\",\"Unit\":\"L\",\"StartBit\":24,\"BitFieldSize\":32,\"Resolution\":1,\"offset\":0}]}]}]}";
+            + "{\"DataName\":\"Capacity\",\"DataType\":\"uint32\",\"Unit\":\"L\",\"StartBit\":24,\"BitFieldSize\":32,\"Resolution\":1,\"offset\":0},"
+            + "{\"DataName\":\"Status\",\"DataType\":\"uint8\",\"Unit\":\"-\",\"StartBit\":4,\"BitFieldSize\":8,\"Resolution\":1,\"offset\":0}]}]}]}";
 
         const string UserProfile = "<DorlavioUserProfiles><UsersInTheList>1</UsersInTheList><Users><UserInfo><Key>k-1</Key><User>Tester</User>"
             + "<Company>Yard</Company><LoggerAccess>1</LoggerAccess><LogerGraphAccess>1</LogerGraphAccess><FaultCodeAccess>0</FaultCodeAccess>"
@@ -153,12 +154,13 @@ namespace Dorlavio.Tests
                 .Concat(BitConverter.GetBytes(lsb)).Concat(BitConverter.GetBytes(msb)).ToArray();
 
         /// <summary>
-        /// Loads the image file, connects, announces the drive (and the tank), and opens the logger
-        /// window as MainForm.startLoggerForm does; closes it and disconnects afterwards.
+        /// Loads the image file, connects, announces the drive (and the tank, which answers the
+        /// request for instances as bow port, source 0x31), and opens the logger window as
+        /// MainForm.startLoggerForm does; closes it and disconnects afterwards.
         /// </summary>
-        static void OnBench(Action<Bench> body, bool tank = false, string deviceConfig = null)
+        static void OnBench(Action<Bench> body, bool tank = false, string deviceConfig = null, string loggerContent = LoggerContent)
         {
-            var entries = new List<(string, object)> { ("loggerContent.xml", LoggerContent), ("busData.json", BusData) };
+            var entries = new List<(string, object)> { ("loggerContent.xml", loggerContent), ("busData.json", BusData) };
             if (deviceConfig != null)
                 entries.Add(("DeviceConfigs.zip", TestFiles.Zip(("drive.json", deviceConfig))));
             Upgrade.SetSifFile(Library.Sif.Image(Library.Sif.Firmware("fw.srec", "srec"), entries.ToArray()));
@@ -178,6 +180,8 @@ namespace Dorlavio.Tests
                         WelsaVik.Device device = Upgrade.GetConnectedDevices().First(d => d.SerialNumber.ToUInt32() == Serial);
                         using (bench.Device = new RegisterPeer(bench.Peer, Serial))
                         {
+                            if (tank)
+                                bench.Device.Instances[0x31] = new byte[] { 0, 0, 0, 1, 0, 0, 0, 0, 0, 0x03, 0x02, 0x01 };
                             float firmware = float.Parse(device.FirmwareVersion.ToString(), CultureInfo.InvariantCulture.NumberFormat);
                             LoggerDeviceInfo info = Upgrade.GetLoggerInfo().get_logger_device_info(device.DeviceType, firmware, device.DeviceOptions);
                             bench.Form = new LoggerForm(null, info, device, User(), Upgrade.GetConnectedDevices(),
@@ -217,6 +221,9 @@ namespace Dorlavio.Tests
                         bench.Device.Nack.Add(4002);
                         MainFormTests.Click(main, "loggerToolStripButton");
                         bench.Form = Ui.Find<LoggerForm>();
+                        // The open window keeps the computer from sleeping.
+                        Assert.Equal(MainForm.ES_CONTINUOUS | MainForm.ES_SYSTEM_REQUIRED,
+                                     MainForm.SetThreadExecutionState(MainForm.ES_CONTINUOUS | MainForm.ES_SYSTEM_REQUIRED));
                         try
                         {
                             bench.Start();
@@ -255,14 +262,17 @@ namespace Dorlavio.Tests
         [Fact]
         public void BusValuesPickedInTheTreeAreLogged() => OnBench(bench =>
         {
-            // The tank's Level is checked by the logger's BusData default; Capacity is picked here.
-            TreeNode message = bench.Field<TreeView>("busListView").Nodes.Cast<TreeNode>().Single().Nodes[0];
-            Assert.Equal(new[] { true, false }, message.Nodes.Cast<TreeNode>().Select(n => n.Checked));
+            // The tank, named with the instance it answered the window's start-up request with. Its
+            // Level is checked by the logger's BusData default; Capacity and Status are picked here.
+            TreeNode device = bench.Field<TreeView>("busListView").Nodes.Cast<TreeNode>().Single();
+            Assert.Equal("Tank SN66051 Bow Port", device.Text);
+            TreeNode message = device.Nodes[0];
+            Assert.Equal(new[] { true, false, false }, message.Nodes.Cast<TreeNode>().Select(n => n.Checked));
             message.Nodes[1].Checked = true;
+            message.Nodes[2].Checked = true;
 
-            bench.Start();
             // The tank answers the logger's request for PGN 130816 with its serial number and source.
-            bench.Peer.SendFastPacket(0x09FF0031, new byte[] { 0, 0, 0, 1, 0, 0, 0, 0, 0, 0x03, 0x02, 0x01 });
+            bench.Start();
             bench.Send(0, 1000, 11);
             bench.Seen(0);
             bench.Peer.Send(0x09F21131, true, 0, 200, 0, 0xDC, 0x05, 0, 0, 0xFF); // level 200 * 0.5 - 10, capacity 1500
@@ -274,7 +284,8 @@ namespace Dorlavio.Tests
             bench.Click("loggingToolStripButton");
 
             Dictionary<string, string> files = ReadZip(Assert.Single(Zips()));
-            Assert.Equal("Time,Volt,Tank.66051.Level,Tank.66051.Capacity\n2000,12,90,1500\n3000,13,95,1400\n",
+            // Status is bits 4 to 11: the high nibble of byte 0 and the low nibble of byte 1.
+            Assert.Equal("Time,Volt,Tank.66051.Level,Tank.66051.Capacity,Tank.66051.Status\n2000,12,90,1500,128\n3000,13,95,1400,32\n",
                          files.Single(f => f.Key.EndsWith("_log.csv")).Value.Replace("\r", ""));
             Assert.Empty(bench.Messages);
         }, tank: true);
@@ -282,6 +293,8 @@ namespace Dorlavio.Tests
         [Fact]
         public void LogEndsAfterFourSecondsWithoutData() => OnBench(bench =>
         {
+            System.Threading.Thread stoppedOn = null;
+            bench.Field<ToolStripButton>("loggingToolStripButton").TextChanged += (s, e) => stoppedOn = System.Threading.Thread.CurrentThread;
             bench.Start();
             Assert.Single(FastPackets(bench.Device.Other, 0x1FF0400, 1));
             bench.Send(0, 1000, 1);
@@ -293,10 +306,63 @@ namespace Dorlavio.Tests
             Assert.InRange((DateTime.Now - last).TotalMilliseconds, 3500, 6000);
             Assert.Equal("Logging timeout error: Device connection lost", Assert.Single(bench.Messages));
             Assert.True(Ui.Pump(() => bench.Form.IsDisposed), "window not closed");
+            Assert.Same(System.Threading.Thread.CurrentThread, stoppedOn); // the window thread
             Assert.Contains("2000,2", ReadZip(Assert.Single(Zips())).Single(f => f.Key.EndsWith("_log.csv")).Value);
             // No stop frames: the device is taken as gone.
             Assert.Empty(FastPackets(bench.Device.Other, 0x1FF0400, 1, 1000));
         });
+
+        [Fact]
+        public void ClosingTheWindowWhileLoggingStopsTheDeviceAndSavesTheLog() => OnBench(bench =>
+        {
+            bench.Start();
+            Assert.Single(FastPackets(bench.Device.Other, 0x1FF0400, 1));
+            bench.Send(0, 1000, 5);
+            bench.Send(0, 2000, 6);
+            bench.Send(0, 3000, 7);
+            bench.Seen(3000);
+
+            bench.Form.Close(); // the title bar's close button
+
+            Assert.Equal(new[] { Setup(0, 0, 0, 0) }, FastPackets(bench.Device.Other, 0x1FF0400, 1));
+            Assert.Equal("Time,Volt\n2000,6\n3000,7\n", ReadZip(Assert.Single(Zips())).Single(f => f.Key.EndsWith("_log.csv")).Value.Replace("\r", ""));
+        });
+
+        [Fact]
+        public void AFullLogBufferStopsTheLoggerAndSavesTheLog() => OnBench(bench =>
+        {
+            bench.Start();
+            bench.Send(0, 1000, 5);
+            bench.Send(0, 2000, 6);
+            bench.Seen(2000);
+            // As after 500000 rows of log data.
+            object log = bench.Field<object>("log_to_file");
+            log.GetType().GetField("linenumber", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(log, 500000);
+
+            bench.Send(0, 3000, 7);
+
+            Assert.True(Ui.Pump(() => bench.Messages.Count > 0, 20000), "logger not stopped");
+            Assert.Equal(": The log buffer is full, log is saved and logger is stopped", Assert.Single(bench.Messages));
+            Assert.False(bench.Form.GetLoggerStarted());
+            Assert.StartsWith("Time,Volt\n2000,6\n", ReadZip(Assert.Single(Zips())).Single(f => f.Key.EndsWith("_log.csv")).Value.Replace("\r", ""));
+        });
+
+        [Fact]
+        public void ChannelsBeyondTheBoxesAndBeyondOneRowOfARate() => OnBench(bench =>
+        {
+            // 22 channels at one rate fill row 0 and take two places of row 1.
+            bench.Start();
+            Assert.Equal(new[] { Setup(0, 100, 0xFFFFF, 0), Setup(1, 100, 0x300000, 0) }, FastPackets(bench.Device.Other, 0x1FF0400, 3, 2000));
+            bench.Click("loggingToolStripButton");
+            Assert.Equal(new[] { Setup(0, 0, 0, 0), Setup(1, 0, 0, 0) }, FastPackets(bench.Device.Other, 0x1FF0400, 2));
+            Assert.Empty(bench.Messages);
+        }, loggerContent: "<DorlavioLogger><Devices><DeviceInfo><DeviceType>33</DeviceType><DeviceName>Drive</DeviceName><Channels>"
+            // One channel more than the window has boxes for.
+            + string.Concat(Enumerable.Range(0, 82).Select(i => $"<ChannelInfo><ChName>C{i}</ChName><ChRate>100</ChRate><ChUnit>u</ChUnit>"
+                + $"<ChDataType>uInt32</ChDataType><ChDataBitNr>{i}</ChDataBitNr></ChannelInfo>"))
+            + "</Channels><DefaultSetups><DefaultSetupInfo><DefaultName>default</DefaultName><DefaultValues>"
+            + string.Concat(Enumerable.Range(0, 22).Select(i => $"<Value>{i}</Value>")) + "</DefaultValues></DefaultSetupInfo></DefaultSetups>"
+            + "</DeviceInfo></Devices></DorlavioLogger>");
 
         [Fact]
         public void ShowGraphOpensTheGraphOfTheLoggedChannels() => OnBench(bench =>
@@ -307,11 +373,17 @@ namespace Dorlavio.Tests
             bench.Start();
             LoggerGraph graph = Ui.Find<LoggerGraph>();
             Assert.NotNull(graph);
-            for (uint time = 1000; time <= 4000; time += 1000)
-                bench.Send(0, time, time, time);
-            bench.Seen(4000);
-
             Func<string, object> field = name => typeof(LoggerGraph).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(graph);
+            // Paused before the first line is plotted (at 3000), then going on.
+            ((ToolStripButton)field("pauseToolStripButton")).PerformClick();
+            for (uint time = 1000; time <= 5000; time += 1000)
+            {
+                bench.Send(0, time, time, time);
+                bench.Seen(time == 1000 ? 0 : time);
+                if (time == 3000)
+                    ((ToolStripButton)field("pauseToolStripButton")).PerformClick();
+            }
+
             Assert.Equal(new[] { "Speed", "Trim", "Temp" }, ((ZedGraph.ZedGraphControl)field("zedGraphControl1")).GraphPane.CurveList.Select(c => c.Label.Text));
             Assert.Equal(3, ((ListView)field("valueListView")).Items.Count);
             Assert.Equal(3, ((Panel)field("checkBoxPanel")).Controls.Count);
@@ -382,6 +454,25 @@ namespace Dorlavio.Tests
                 server.DeleteFile(uploaded);
             }
             Assert.Empty(bench.Messages);
+
+            // With no Logs folder, the read parameter files go up; with the server down, the
+            // window says so.
+            string readLog = DataFolder + "/Read log/parameters-" + Guid.NewGuid().ToString("N") + ".txt";
+            Directory.CreateDirectory(Path.GetDirectoryName(readLog));
+            File.WriteAllText(readLog, "read");
+            Directory.Delete(DataFolder + "/Logs", true);
+            bench.Click("uploadToolStripButton");
+            Assert.False(File.Exists(readLog));
+            File.WriteAllText(readLog, "read");
+            int port = ZipHandler.SftpPort;
+            ZipHandler.SftpPort = SupportTests.ClosedPort();
+            try { bench.Click("uploadToolStripButton"); }
+            finally
+            {
+                ZipHandler.SftpPort = port;
+                File.Delete(readLog);
+            }
+            Assert.Equal(": Failed to upload check internet connection", Assert.Single(bench.Messages));
         });
 
         [Fact]

@@ -76,6 +76,24 @@ namespace Dorlavio.Tests
             });
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // the bootloader is older than the firmware needs, and is not upgraded either
+        public void DeclinedUpgradeIsNotRecordedAsDone(bool oldBootloader)
+        {
+            string log = Path.Combine(Data, "Exception Log", "ExceptionLog.txt");
+            System.Func<int> done = () => File.Exists(log) ? File.ReadAllLines(log).Count(l => l.Contains("Action: Upgrade Success")) : 0;
+            WithMainForm((form, peer) =>
+            {
+                int before = done();
+                Announce(peer, 16, 1002, oldBootloader ? (ushort)1000 : (ushort)1001);
+                SelectTheListedDevice(form);
+                using (Ui.Answer<SlinkUpgradeMessage>(m => Ui.Field<Button>(m, "noButton").PerformClick()))
+                    Click(form, "upgradeToolStripButton");
+                Assert.Equal(before, done());
+            }, boxAnswer: DialogResult.No);
+        }
+
         [Fact]
         public void UpgradeAllDevicesFlashesEachDeviceWithNewerFirmware()
         {

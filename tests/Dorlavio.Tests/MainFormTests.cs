@@ -121,8 +121,15 @@ namespace Dorlavio.Tests
             var messages = new List<string>();
             WithMainForm((form, peer) =>
             {
-                File.WriteAllText(Path.Combine(Www, "imageVersion.xml"), "<DorlavioImageVersion Version=\"3\" />");
                 bool asked = false;
+                // A version file that cannot be read offers no update.
+                File.WriteAllText(Path.Combine(Www, "imageVersion.xml"), "<DorlavioImageVersion Version=");
+                using (Ui.Answer<UpgradeImageWindow>(w => { asked = true; w.Close(); }))
+                    Click(form, "downloadToolStripButton");
+                Assert.False(asked);
+                Assert.Contains(": No new updates available", messages);
+
+                File.WriteAllText(Path.Combine(Www, "imageVersion.xml"), "<DorlavioImageVersion Version=\"3\" />");
                 using (Ui.Answer<UpgradeImageWindow>(w => { asked = true; w.updateOk = true; w.Close(); }))
                 {
                     Click(form, "downloadToolStripButton");
@@ -199,6 +206,19 @@ namespace Dorlavio.Tests
                     Click(form, "enterUserKeyToolStripMenuItem");
                 }
                 Assert.Equal("Sample Technician : Sample Boatyard.", Ui.Field<Label>(form, "userLabel").Text);
+
+                // Without a profile, as after a start with no connection and none stored, the key
+                // finds no user.
+                typeof(MainForm).GetField("_userProfileInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(form, null);
+                using (Ui.Answer<EnterUserKeyForm>(f =>
+                {
+                    Ui.Field<TextBox>(f, "keyTextBox").Text = "SAMPLE-SERVICE-KEY";
+                    Ui.Field<Button>(f, "okButton").PerformClick();
+                }))
+                {
+                    Click(form, "enterUserKeyToolStripMenuItem");
+                }
+                Assert.False(Ui.Field<Label>(form, "userLabel").Visible);
             });
         }
 

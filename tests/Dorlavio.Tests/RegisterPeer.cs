@@ -8,8 +8,9 @@ namespace Dorlavio.Tests
     /// <summary>
     /// Plays an S-Link device's register side of PGN 130819 on a CanPeer: it answers register
     /// requests for its serial number with the values in Registers (an ACK, command 1), answers
-    /// NACK (command 3) for registers in Nack, and records each set request it receives.
-    /// Frames it does not handle go to Other.
+    /// NACK (command 3) for registers in Nack, and records each set request it receives. A request
+    /// (PGN 59904) for PGN 130816 it answers with the 130816 payloads in Instances, each from its
+    /// source address. Frames it does not handle go to Other.
     /// </summary>
     public sealed class RegisterPeer : IDisposable
     {
@@ -18,6 +19,7 @@ namespace Dorlavio.Tests
         public readonly HashSet<ushort> Nack = new HashSet<ushort>();
         public readonly ConcurrentQueue<KeyValuePair<ushort, uint>> Sets = new ConcurrentQueue<KeyValuePair<ushort, uint>>();
         public readonly BlockingCollection<Frame> Other = new BlockingCollection<Frame>();
+        public readonly ConcurrentDictionary<byte, byte[]> Instances = new ConcurrentDictionary<byte, byte[]>();
         private readonly CanPeer peer;
         private readonly uint serial;
         private readonly byte source;
@@ -41,6 +43,9 @@ namespace Dorlavio.Tests
                 Frame frame = peer.Receive(100);
                 if (frame == null)
                     continue;
+                if ((frame.Id & 0x1FFFF00) == 0x0EAFF00 && frame.Data.Length == 3 && frame.Data[1] == 0xFF && frame.Data[2] == 0x01)
+                    foreach (var instance in Instances)
+                        peer.SendFastPacket(0x09FF0000u | instance.Key, instance.Value);
                 if ((frame.Id & 0x1FFFF00) != PGN130819)
                 {
                     Other.Add(frame);

@@ -55,16 +55,35 @@ namespace Dorlavio.Tests.Library
             string content = Sif.Content(Sif.Firmware("fw.srec", "srec")).Replace("<Name>Pump</Name>", "");
             string path = Sif.Build(("content5.xml", content), ("S-LinkProgrammerVersion.xml", Sif.V5Versions));
             Assert.Throws<IOException>(() => Upgrade.SetSifFile(path));
+
+            // One validator takes content after content.
+            var validator = new SifManagement.ContentValidator();
+            Func<string, bool> valid = text => validator.Validate(new MemoryStream(System.Text.Encoding.UTF8.GetBytes(text)), out _);
+            Assert.True(valid(Sif.Content(Sif.Firmware("fw.srec", "srec"))));
+            Assert.False(valid(content));
+        }
+
+        [Fact]
+        public void VersionsAndSerialNumbersCompareWithNone()
+        {
+            SifVersion noVersion = null;
+            SerialNumber noSerial = null;
+            Assert.True(noVersion == null);
+            Assert.True(noVersion != SifVersion.Unavailable);
+            Assert.True(noSerial == null);
+            Assert.True(noSerial != SerialNumber.Invalid);
+            Assert.False(SifVersion.FromString("1.2") == null);
         }
 
         [Theory]
         [InlineData("srec", 0x0800FFF0u)]
         [InlineData("ihex", 0x0800FFF0u)]
+        [InlineData("ihex", 0x0008FFF0u, true)] // segment records reach the first MiB
         [InlineData("bin", 0u)]
-        public void FirmwareImageGivesBytesAndAddresses(string fileType, uint begin)
+        public void FirmwareImageGivesBytesAndAddresses(string fileType, uint begin, bool segments = false)
         {
             byte[] bytes = Sif.Bytes(40, 1); // the text formats cross a 64 KiB boundary after 16 bytes
-            object file = fileType == "srec" ? Sif.Srec(0x0800FFF0, bytes) : fileType == "ihex" ? Sif.Ihex(0x0800FFF0, bytes) : (object)bytes;
+            object file = fileType == "srec" ? Sif.Srec(begin, bytes) : fileType == "ihex" ? Sif.Ihex(begin, bytes, segments) : (object)bytes;
             Upgrade.SetSifFile(Sif.Image(Sif.Firmware("fw." + fileType, fileType), ("fw." + fileType, file)));
 
             Firmware firmware = Upgrade.GetDeviceInfo().AvailableFirmware(Sif.Pump);

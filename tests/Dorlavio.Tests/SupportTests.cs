@@ -43,7 +43,7 @@ namespace Dorlavio.Tests
             }
         }
 
-        static int ClosedPort()
+        internal static int ClosedPort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -126,6 +126,12 @@ namespace Dorlavio.Tests
             Take(frames[0]);
             Take(CanPeer.FastPacketFrames(payload, 4)[1]);
             Assert.Equal(new[] { false, false }, frames.Skip(2).Select(f => Take(f).packet_ok));
+
+            // After the list is cleared, a frame of an ID that is not received gets no packet, not
+            // the one a tracked ID completed.
+            handler.ClearFastpacketList();
+            Assert.True(Take(CanPeer.FastPacketFrames(new byte[] { 9, 8, 7 }, 5)[0]).packet_ok);
+            Assert.False(handler.handleReceivedMsg(new TCLightMsg { ID = 0x09F80123, MsgType = MsgTypes.MSGTYPE_EXTENDED, Len = 8, Data = new byte[8] }).packet_ok);
         }
 
         const string BusData = "{\"SLinkDevices\":["

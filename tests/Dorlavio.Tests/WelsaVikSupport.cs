@@ -79,15 +79,18 @@ namespace Dorlavio.Tests.Library
             return ":" + Hex(body) + ((byte)-body.Sum(b => b)).ToString("X2") + "\n";
         }
 
-        /// <summary>Intel hex, with an extended linear address record wherever the upper 16 bits change.</summary>
-        public static string Ihex(uint address, byte[] data)
+        /// <summary>
+        /// Intel hex, with an extended linear address record (or, with segments, an extended
+        /// segment address record) wherever the upper 16 bits change.
+        /// </summary>
+        public static string Ihex(uint address, byte[] data, bool segments = false)
         {
             var text = new StringBuilder();
             for (int i = 0, count; i < data.Length; i += count)
             {
                 uint at = address + (uint)i;
                 if (i == 0 || (at & 0xFFFF) == 0)
-                    text.Append(HexRecord(0, 4, BigEndian(at >> 16, 2)));
+                    text.Append(segments ? HexRecord(0, 2, BigEndian((at >> 16) << 12, 2)) : HexRecord(0, 4, BigEndian(at >> 16, 2)));
                 count = Math.Min(16, (int)(0x10000 - (at & 0xFFFF)));
                 text.Append(HexRecord(at, 0, data.Skip(i).Take(count)));
             }
@@ -236,10 +239,10 @@ namespace Dorlavio.Tests.Library
     }
 
     /// <summary>
-    /// Plays a device's side of the upgrade: node ready on the upgrade frame, session open and
-    /// close on select node, the given answer to program start (0: ack each frame, n: ack each
-    /// n * 256 frames, 255: NACK), data acks, and once the session closes a request (frame 2035)
-    /// for each queued package id, then "all done".
+    /// Plays a device's side of the upgrade: its speed (frame 2033, when Speed is set) and node
+    /// ready on the upgrade frame, session open and close on select node, the given answer to
+    /// program start (0: ack each frame, n: ack each n * 256 frames, 255: NACK), data acks, and
+    /// once the session closes a request (frame 2035) for each queued package id, then "all done".
     /// </summary>
     sealed class FakeDevice
     {
@@ -250,6 +253,8 @@ namespace Dorlavio.Tests.Library
         readonly byte answer;
         public readonly Queue<byte> Packages = new Queue<byte>();
         public readonly List<Transfer> Transfers = new List<Transfer>();
+        /// <summary>The fastest rate it takes: 1 for 500 kbit/s.</summary>
+        public byte? Speed;
         bool open, requested;
         int window;
 
@@ -270,6 +275,8 @@ namespace Dorlavio.Tests.Library
             if ((f.Is(0x004) || f.Is(0x007)) && ForMe(f))
             {
                 open = false; // a new attempt, or an abort
+                if (f.Id == 0x004 && Speed != null)
+                    Reply(0x7F1, id.Skip(3).Concat(new[] { Speed.Value }).ToArray());
                 if (f.Id == 0x004)
                     Reply(0x285, id.Concat(new byte[] { 0x04, 0x4C }).ToArray());
             }
@@ -304,9 +311,9 @@ namespace Dorlavio.Tests.Library
         }
 
         /// <summary>Upgrade.UpgradeDevice as the program calls it; fails the test if it hangs.</summary>
-        public static bool Run(WelsaVik.Device device)
+        public static bool Run(WelsaVik.Device device, ushort baudRate = 250)
         {
-            var run = Task.Run(() => Upgrade.UpgradeDevice(device, ImageChoice.FIRMWARE, 250));
+            var run = Task.Run(() => Upgrade.UpgradeDevice(device, ImageChoice.FIRMWARE, baudRate));
             Assert.True(run.Wait(30000), "UpgradeDevice did not return");
             return run.Result;
         }
