@@ -881,6 +881,12 @@ namespace WelsaVik
                 // At most two attempts: the first recoverable failure sleeps and retries once, and
                 // a second one is final.
                 result = upgradeDeviceAsync(des.device, des.baudRate, des.imageData, des.dataPackagesImageFw, worker, e);
+                // An attempt that did not succeed leaves the bus at 250 kbit/s, for a retry and
+                // for what follows, as the attempt's own timeout and abort returns do.
+                if (result != UpgradeResult.SUCCESS && SLink.defaultBaudRate != Baudrates.BAUD_250K)
+                {
+                    changeBaudRate(250);
+                }
 
                 if (result == UpgradeResult.SUCCESS)
                 {
@@ -1105,10 +1111,6 @@ namespace WelsaVik
                                 else if (inMsg.Data[0] == 255)
                                 {
                                     // abort
-                                    if (baudRate != 250)
-                                    {
-                                        changeBaudRate(250);
-                                    }
                                     return UpgradeResult.DEVICE_NACK; // device aborted upgrade
                                 }
                                 else if (inMsg.Data[0] > 0)
@@ -1145,13 +1147,7 @@ namespace WelsaVik
                                 {
                                     // Send more data
                                     if (img.data.Count == totalMsgSent)
-                                    {
-                                        if (baudRate != 250)
-                                        {
-                                            changeBaudRate(250);
-                                        }
                                         return UpgradeResult.COUNT_MISMATCH;
-                                    }
                                     if (NumDataBlockLimit > 0)
                                     {
                                         
@@ -1197,10 +1193,6 @@ namespace WelsaVik
                                     }
                                     else
                                     {
-                                        if (baudRate != 250)
-                                        {
-                                            changeBaudRate(250);
-                                        }
                                         return UpgradeResult.INCOMPLETE_TRANSFER; // message count does not match image size
                                     }
                                     updateProgress(worker, img.data.Count, (int)totalMsgSent, UpgradeState.TransferEnd);
@@ -1252,10 +1244,6 @@ namespace WelsaVik
                                     }
                                     catch
                                     {
-                                        if (baudRate != 250)
-                                        {
-                                            changeBaudRate(250);
-                                        }
                                         return UpgradeResult.COUNT_MISMATCH;
                                     }
                                     // Going back to waitComOpen reuses the whole open, start, data
@@ -1281,10 +1269,6 @@ namespace WelsaVik
                 }
             }
             // Reached only when cancellation was requested through the worker.
-            if (baudRate != 250)
-            {
-                changeBaudRate(250);
-            }
             return UpgradeResult.CANCELLED; // user interrupted upgrade
         }
         private bool IsUpgradeMessage(uint ID)
