@@ -106,7 +106,7 @@ namespace Dorlavio.Tests
         /// Removes the log folders, so a test sees only its own zip (one of an earlier test,
         /// named for the same second, would be overwritten).
         /// </summary>
-        static void ClearLogs()
+        internal static void ClearLogs()
         {
             foreach (string folder in new[] { "/Log", "/Logs" })
                 if (Directory.Exists(DataFolder + folder))

@@ -63,9 +63,7 @@ namespace Dorlavio.Tests
         public void LoggedPacketsBecomeTheRowsOfTheZippedLog() => Ui.Run(() =>
         {
             string logs = Path.Combine(DataFolder, "Logs");
-            if (Directory.Exists(Path.Combine(DataFolder, "Log")))
-                Directory.Delete(Path.Combine(DataFolder, "Log"), true);
-            string[] before = Directory.Exists(logs) ? Directory.GetFiles(logs, "*.zip") : new string[0];
+            LoggerFormTests.ClearLogs();
             var info = new LoggerDeviceInfo { DeviceType = 33, DeviceName = "Drive", ChannelInfo = new ChannelInfo[0] };
             var filters = new List<BusDeviceLoggingFilter> { TankValue("Level", "uint16", 0.5f, -10), TankValue("Temp", "int16", 0.1f, 0) };
             // The window's channel rows (none here) and the row lengths it sets are its own part;
@@ -88,7 +86,7 @@ namespace Dorlavio.Tests
             log.populate_log(CanHandleFastPacket.PGN130821, new uint[] { 2000 }, false, filters, 0x23);
             Assert.True(log.stop());
 
-            string zip = Assert.Single(Directory.GetFiles(logs, "*.zip").Except(before));
+            string zip = Assert.Single(Directory.GetFiles(logs, "*.zip"));
             Assert.StartsWith("Drive'SN" + Library.Sif.Serial + "'Aurora'Trial'", Path.GetFileName(zip));
             using (var file = new ZipFile(zip) { Password = "ZIP_PASSWORD_PLACEHOLDER" })
             {
