@@ -8,7 +8,7 @@
  */
 #include "udpbus.h"
 
-/* Values of EUsb2CanErrors (003_WelsaVik/src/EUsb2CanErrors.cs). */
+/* Values of EUsb2CanErrors (WelsaVik/src/EUsb2CanErrors.cs). */
 #define ERR_OK              0
 #define ERR_BAUDRATE        1
 #define ERR_INVALID_MESSAGE 6
