@@ -26,7 +26,7 @@ namespace WelsaVik
 	/// <summary>
 	/// Class containing metadata about the image
 	/// </summary>
-	public class Idontknow
+	public class ImageInfo
 	{
 		/// <summary>
 		/// The version number of the image as dispayed in SAC. A version can be compared to another with > operator.
@@ -44,7 +44,7 @@ namespace WelsaVik
 		/// A string containing a description of the image
 		/// </summary>
 		public string Description { get; private set; }
-		internal Idontknow(SifVersion version, string fileName, ImageType fileType, string description)
+		internal ImageInfo(SifVersion version, string fileName, ImageType fileType, string description)
 		{
 			Version = version;
 			FileName = fileName;
@@ -56,7 +56,7 @@ namespace WelsaVik
 	/// <summary>
 	/// Class containing metadata about the firmware image
 	/// </summary>
-	public class Firmware : Idontknow
+	public class Firmware : ImageInfo
 	{
 		/// <summary>
 		/// The DeviceType of the Firmware
@@ -109,7 +109,7 @@ namespace WelsaVik
 	/// <summary>
 	/// Class containing metadata about the bootloader image
 	/// </summary>
-	public class Bootloader : Idontknow
+	public class Bootloader : ImageInfo
 	{
 		/// <summary>
 		/// A list of devices for which this bootloader can be flashed. 
