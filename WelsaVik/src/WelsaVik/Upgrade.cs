@@ -606,7 +606,7 @@ namespace WelsaVik
             if (msg.MsgType == MsgTypes.MSGTYPE_STANDARD)
             {
                 uint id = msgID(msg);
-                if (id == 3 || id == 5 || id == 6)
+                if (id == SLink.ID_SEARCH_NETWORK || id == SLink.ID_NODE_READY || id == SLink.ID_BOOT_FW)
                 {
                     return true;
                 }
@@ -636,12 +636,12 @@ namespace WelsaVik
             {
                 switch (msgID(msg))
                 {
-                    case 3:
-                    case 5:
+                    case SLink.ID_SEARCH_NETWORK:
+                    case SLink.ID_NODE_READY:
                         if (msg.Len != 8) return; // discard messages with unexpected length
                         newDevice = new Device(Id, 0, firmwareVersion(msg));
                         break;
-                    case 6:
+                    case SLink.ID_BOOT_FW:
                         if (msg.Len != 8) return; // discard messages with unexpected length
                         newDevice = new Device(Id, bootloaderVersion(msg), 0);
                         break;
@@ -822,13 +822,13 @@ namespace WelsaVik
             if (Id == 0) return null;
             switch (msgID(msg))
             {
-                case 3:
-                case 5:
+                case SLink.ID_SEARCH_NETWORK:
+                case SLink.ID_NODE_READY:
 
                     if (msg.Len != 8) return null; // discard messages with unexpected length
                     return new Device(Id, 0, firmwareVersion(msg));
 
-                case 6:
+                case SLink.ID_BOOT_FW:
 
                     if (msg.Len != 8) return null; // discard messages with unexpected length
                     return new Device(Id, bootloaderVersion(msg), 0);
@@ -1015,7 +1015,7 @@ namespace WelsaVik
                     // Frame 0x7F1 carries the device's speed capability, which only matters when a
                     // rate other than 250 was requested; byte 3 maps 0, 1, 2, 3 to 250, 500, 1000
                     // and 2000 kbit/s, and any other value keeps the previous limit.
-                    if (inMsg.ID == 0x7F1 && (baudRate != 250))
+                    if (inMsg.ID == SLink.ID_SUPPORTED_BAUD_RATE && (baudRate != 250))
                     {
                         uint rxDevice = ((uint)inMsg.Data[0] << 16 | (uint)inMsg.Data[1] << 8 | (uint)inMsg.Data[2]);
                         if ((device.SerialNumber.ToUInt32()) == rxDevice)
@@ -1042,7 +1042,7 @@ namespace WelsaVik
 
                     // An abort frame from this device ends the upgrade in every state; abort
                     // frames from other devices are ignored.
-                    if (id == 7 && inMsg.Len == 8)
+                    if (id == SLink.ID_ERROR && inMsg.Len == 8)
                     {
                         // Abort message
                         if (getDeviceId(inMsg) == devId)
@@ -1058,7 +1058,7 @@ namespace WelsaVik
                     switch (state)
                     {
                         case UpgradeStateInternal.waitNodeReady:
-                            if (id == 5 && inMsg.Len == 8 && getDeviceId(inMsg) == devId)
+                            if (id == SLink.ID_NODE_READY && inMsg.Len == 8 && getDeviceId(inMsg) == devId)
                             {
                                 if (baudRate != 250)
                                 {
@@ -1084,7 +1084,7 @@ namespace WelsaVik
                         case UpgradeStateInternal.waitComOpen:
                             // A 7-byte frame with id 0 carries the device id from byte 1 onwards;
                             // byte 0 is 1 when the session opens and 0 when it closes.
-                            if (id == 0 && inMsg.Len == 7 && getDeviceId(inMsg, 1) == devId && inMsg.Data[0] == 1)
+                            if (id == SLink.ID_SELECT_NODE && inMsg.Len == 7 && getDeviceId(inMsg, 1) == devId && inMsg.Data[0] == SLink.COMMUNICATION_OPENED)
                             {
                                 SLink.TransmitMessage(SLink.ProgramStartMessage(img)); // Prog start + image type & size
                                 state = UpgradeStateInternal.waitProgStartAck;
@@ -1095,12 +1095,12 @@ namespace WelsaVik
                             Console.WriteLine("Device id  start " + getDeviceId(inMsg, 1).ToString() + " Device id " + devId.ToString());
                             break;
                         case UpgradeStateInternal.waitProgStartAck:
-                            if (id == 1 && inMsg.Len == 1)
+                            if (id == SLink.ID_PROG_START && inMsg.Len == 1)
                             {
-                                if (inMsg.Data[0] == 0)
+                                if (inMsg.Data[0] == SLink.PROG_START_ACK)
                                 {
                                     // normal transfer ahed
-                                    inMsg.ID = 2; // Send data frame
+                                    inMsg.ID = SLink.ID_PROG_DATA; // Send data frame
                                     totalMsgSent = 0;
                                     updateProgress(worker, img.data.Count, (int)totalMsgSent, UpgradeState.SendingData);
                                     uint msgSent = SLink.TransmitDataMsg(img.data, totalMsgSent);
@@ -1108,7 +1108,7 @@ namespace WelsaVik
                                     state = UpgradeStateInternal.waitDataAck;
                                     stateTimestamp = DateTime.Now;
                                 }
-                                else if (inMsg.Data[0] == 255)
+                                else if (inMsg.Data[0] == SLink.PROG_START_NACK)
                                 {
                                     // abort
                                     return UpgradeResult.DEVICE_NACK; // device aborted upgrade
@@ -1119,7 +1119,7 @@ namespace WelsaVik
                                     // while this stays 0 it sends one data call per acknowledge.
                                     NumDataBlockLimit = inMsg.Data[0];
                                     //normal transfer ahead with pipe
-                                    inMsg.ID = 2; // Send data frame
+                                    inMsg.ID = SLink.ID_PROG_DATA; // Send data frame
                                     totalMsgSent = 0;
                                     updateProgress(worker, img.data.Count, (int)totalMsgSent, UpgradeState.SendingData);
                                     // A non-zero reply other than 255 is the number of 256-frame
@@ -1141,9 +1141,9 @@ namespace WelsaVik
                             }
                             break;
                         case UpgradeStateInternal.waitDataAck:
-                            if (id == 2 && inMsg.Len == 1)
+                            if (id == SLink.ID_PROG_DATA && inMsg.Len == 1)
                             {
-                                if (inMsg.Data[0] == 2)
+                                if (inMsg.Data[0] == SLink.NEW_DATA_EXPECTED)
                                 {
                                     // Send more data
                                     if (img.data.Count == totalMsgSent)
@@ -1180,7 +1180,7 @@ namespace WelsaVik
                                         stateTimestamp = DateTime.Now;
                                     }
                                 }
-                                else if (inMsg.Data[0] == 0)
+                                else if (inMsg.Data[0] == SLink.END_OF_TRANSFER)
                                 {
 
                                     // Transfer end is accepted only when exactly every frame was
@@ -1201,7 +1201,7 @@ namespace WelsaVik
                             }
                             break;
                         case UpgradeStateInternal.waitComClosed:
-                            if (id == 0 && inMsg.Len == 7 && getDeviceId(inMsg,1) == devId &&  inMsg.Data[0] == 0)
+                            if (id == SLink.ID_SELECT_NODE && inMsg.Len == 7 && getDeviceId(inMsg,1) == devId &&  inMsg.Data[0] == SLink.COMMUNICATION_CLOSED)
                             {
                                 // A null or empty package list finishes the upgrade at session
                                 // close; otherwise the device is expected to request data packages
@@ -1221,7 +1221,7 @@ namespace WelsaVik
                             }
                             break;
                         case UpgradeStateInternal.waitDataPackage:
-                            if (id == 2035 )
+                            if (id == SLink.ID_DATA_PACKAGE )
                             {
                                 uint rxDevice = ((uint)inMsg.Data[0] << 16 | (uint)inMsg.Data[1] << 8 | (uint)inMsg.Data[2]);
                                 // Byte 4 equal to 1 asks for the package whose id is in byte 3,
