@@ -299,15 +299,15 @@ namespace WelsaVik
                 return false;
             }
 
-            var repo = new SyncUpgrader(device, image, dataPackagesImageFw,baudRate);
-            repo.GoAndWait();
-            lastUpgradeResult = repo.Result;
+            var upgrader = new SyncUpgrader(device, image, dataPackagesImageFw,baudRate);
+            upgrader.GoAndWait();
+            lastUpgradeResult = upgrader.Result;
 
             sendMainSwitchOn.Start();
             sendsystemTime.Start();
             transmitSearchTimer.Start();
           
-            return repo.Success;
+            return upgrader.Success;
         }
 
         // Blocking
@@ -336,7 +336,6 @@ namespace WelsaVik
             // Looks up the image as if the unit had the forced device type while keeping its
             // serial number and versions; the upgrade itself still addresses the real device.
             Device FakeDevice = new Device(deviceTypeToForce, device.SerialNumber.ToUInt32(), device.HardwareRevision.ToUInt16(), device.BootloaderVersion.ToUInt16(), device.FirmwareVersion.ToUInt16());
-            var hardwareRevision = device.HardwareRevision;
 
             try
             {
@@ -478,7 +477,7 @@ namespace WelsaVik
 
         private static List<ImageData> GetDataPackageImageData(Device device)
         {
-            List<ImageData> img1 = new List<ImageData>();
+            List<ImageData> images = new List<ImageData>();
 
             var fw = metaInfo.AvailableDataPackage(device);
 
@@ -486,38 +485,38 @@ namespace WelsaVik
             {
                 foreach (SifManagement.DataPackage dp in fw.DataPackagesList.dataPackages)
                 {
-                    ImageData image1 = null;
-                    ImageType myType1 = ImageType.SREC;
+                    ImageData image = null;
+                    ImageType imageType = ImageType.SREC;
                     // Unknown file types are read as SREC.
                     switch (dp.FileType)
                     {
                         case FirmwareFileType.srec:
-                            myType1 = ImageType.SREC;
+                            imageType = ImageType.SREC;
                             break;
                         case FirmwareFileType.ihex:
-                            myType1 = ImageType.IHEX;
+                            imageType = ImageType.IHEX;
                             break;
                         case FirmwareFileType.bin:
-                            myType1 = ImageType.BIN;
+                            imageType = ImageType.BIN;
                             break;
                         default:
-                            myType1 = ImageType.SREC;
+                            imageType = ImageType.SREC;
                             break;
 
                     }
 
-                    image1 = sifFile.getImageFile(dp.FileName, myType1);
+                    image = sifFile.getImageFile(dp.FileName, imageType);
                     // The id set here is what the device's package request in byte 3 of frame 2035
                     // is matched against.
-                    image1.imageId = dp.id;
-                    img1.Add(image1);
+                    image.imageId = dp.id;
+                    images.Add(image);
 
                 }
 
 
             }
 
-            return img1;
+            return images;
         }
 
         // Returns a value while waiting for async operation
