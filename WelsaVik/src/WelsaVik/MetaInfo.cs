@@ -159,9 +159,8 @@ namespace WelsaVik
                 return;
             }
 
-            foreach (FirmwareFileCustom item in entry.Firmware)
+            foreach (FirmwareFileCustom imp in entry.Firmware)
             {
-                FirmwareFileCustom imp = (FirmwareFileCustom)item;
                 // A file type outside the three handled values falls back to SREC.
                 ImageType imageType = ImageType.SREC;
                 switch (imp.FileType)
