@@ -154,7 +154,6 @@ namespace WelsaVik
         public static TCLightMsg ErrorMessage(ulong deviceId)
         {
             TCLightMsg msg = new TCLightMsg();
-            byte[] data = new byte[8];
             // The device id goes on the bus as its low six bytes, most significant first:
             // reversing the first six little-endian bytes puts byte 5 at Data[0]. Bytes 6 and 7 of
             // the ulong are never sent.
@@ -180,7 +179,6 @@ namespace WelsaVik
         public static TCLightMsg UpgradeMessage(ulong deviceId)
         {
             TCLightMsg msg = new TCLightMsg();
-            byte[] data = new byte[8];
             byte[] devId = BitConverter.GetBytes(deviceId);
             Array.Reverse(devId, 0, 6);
             Array.Copy(devId, 0, msg.Data, 0, 6);
@@ -227,7 +225,6 @@ namespace WelsaVik
         public static TCLightMsg SelectNodeMessage(ulong deviceId, ushort firmwareVersion)
         {
             TCLightMsg msg = new TCLightMsg();
-            byte[] data = new byte[8];
             byte[] devId = BitConverter.GetBytes(deviceId);
             byte[] fwVer = new byte[2];
             fwVer = BitConverter.GetBytes(firmwareVersion);
