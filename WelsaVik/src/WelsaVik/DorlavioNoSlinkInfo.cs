@@ -23,7 +23,7 @@ namespace WelsaVik
         /// The loop does not stop at a match, so with duplicate device types the last entry wins.
         /// Returns null if nothing matches or no content was set.
         /// </summary>
-        public NoSlinkDevice GetDeviceInfo(byte deviceId)
+        public NoSlinkDevice GetDeviceInfo(byte deviceType)
         {
             NoSlinkDevice noSlinkDevice = null;
             if (noSlinkContent != null)
@@ -32,7 +32,7 @@ namespace WelsaVik
                 {
                     foreach (NoSlinkDevice item in noSlinkContent.noSlinkDevice)
                     {
-                        if (item.DeviceType == deviceId)
+                        if (item.DeviceType == deviceType)
                             noSlinkDevice = item;
                     }
                 }
