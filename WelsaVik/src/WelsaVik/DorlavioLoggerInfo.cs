@@ -98,8 +98,7 @@ namespace WelsaVik
             for (int i = 0; i < fw_version_list.Count; i++)
             {
                 float? tmp = fw_version_list[i];
-                float tmp2 = fwVersion;
-                if (tmp!=null&&(tmp <= tmp2))
+                if (tmp!=null&&(tmp <= fwVersion))
                 {
                     fwVersion_tmp = fw_version_list[i];
                     break;
