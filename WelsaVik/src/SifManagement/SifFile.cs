@@ -194,14 +194,14 @@ namespace SifManagement {
                 DorlavioXmlFaultCodeData faultCodeContentFile = null;
                 ZipEntry faultCodeContentEntry = zipFile.GetEntry("faultCodeContent.xml");
                 if (faultCodeContentEntry is not null) {
-                    Stream loggerContentStream = zipFile.GetInputStream(faultCodeContentEntry);
-                    var loggerSerializer = new XmlSerializer(typeof(DorlavioXmlFaultCodeData));
+                    Stream faultCodeContentStream = zipFile.GetInputStream(faultCodeContentEntry);
+                    var faultCodeSerializer = new XmlSerializer(typeof(DorlavioXmlFaultCodeData));
                     try {
-                        faultCodeContentFile = (DorlavioXmlFaultCodeData) loggerSerializer.Deserialize(loggerContentStream);
+                        faultCodeContentFile = (DorlavioXmlFaultCodeData) faultCodeSerializer.Deserialize(faultCodeContentStream);
                     } catch (Exception ex) {
                         MessageBox.Show("fault content file corrupted" + ex.Message + ex.InnerException, "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
-                    loggerContentStream.Close();
+                    faultCodeContentStream.Close();
                 } else {
                     MessageBox.Show("Fault content file not found", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
@@ -227,14 +227,14 @@ namespace SifManagement {
                 DorlavioXmlNonSlinkDevices nonSlinkContentFile = null;
                 ZipEntry NonSlinkContentEntry = zipFile.GetEntry("NonSlinkDevices.xml");
                 if (NonSlinkContentEntry is not null) {
-                    Stream loggerContentStream = zipFile.GetInputStream(NonSlinkContentEntry);
-                    var loggerSerializer = new XmlSerializer(typeof(DorlavioXmlNonSlinkDevices));
+                    Stream nonSlinkContentStream = zipFile.GetInputStream(NonSlinkContentEntry);
+                    var nonSlinkSerializer = new XmlSerializer(typeof(DorlavioXmlNonSlinkDevices));
                     try {
-                        nonSlinkContentFile = (DorlavioXmlNonSlinkDevices) loggerSerializer.Deserialize(loggerContentStream);
+                        nonSlinkContentFile = (DorlavioXmlNonSlinkDevices) nonSlinkSerializer.Deserialize(nonSlinkContentStream);
                     } catch (Exception) {
                         MessageBox.Show("fault content file corrupted", "Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
-                    loggerContentStream.Close();
+                    nonSlinkContentStream.Close();
                 }
 
                 this.nonSlinkInfo = new DorlavioNoSlinkInfo();
@@ -471,10 +471,10 @@ namespace SifManagement {
 
         public ZipFile OpenZipFile(string fileName) {
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
-            FileStream br = new FileStream(fileName, FileMode.Open, System.IO.FileAccess.Read);
+            FileStream fileStream = new FileStream(fileName, FileMode.Open, System.IO.FileAccess.Read);
             System.Threading.Thread.Sleep(5);
 
-            ZipFile zf = new ZipFile(br);
+            ZipFile zf = new ZipFile(fileStream);
             zf.Password = password;
             zf.IsStreamOwner = true;
 
