@@ -776,7 +776,6 @@ namespace WelsaVik
 
         private static void ProcessExtendedMessage(TCLightMsg msg)
         {
-            Device msgDevice = new Device(0, 0, 0, msg.Data);
             ulong Id = (ulong)msg.Data[0] << 16 | (ulong)msg.Data[1] << 8 | (ulong)msg.Data[2];
             DeviceStuff item;
             if (localStorage.TryGetValue(Id, out item))
