@@ -94,7 +94,7 @@ namespace Dorlavio
         /// <returns>the packet state for the frame's CAN ID</returns>
         public FastPacketData handleReceivedMsg(TCLightMsg msg)
         {
-            uint msgID = (uint)msg.ID;
+            uint msgID = msg.ID;
             uint source;
             int i;
 
@@ -317,12 +317,12 @@ namespace Dorlavio
 
             msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
-            msg.ID = (UInt32)PGN130820;
+            msg.ID = PGN130820;
 
             // The sequence bits and the frame number share this byte, so adding them gives the
             // fast-packet header.
             msg.Data[0] = (byte)((sequence_number + frame_count));
-            msg.Data[1] = (byte)number_of_bytes;
+            msg.Data[1] = number_of_bytes;
             msg.Data[2] = (byte)(serial_number & 0x000000FF); //lsb
             msg.Data[3] = (byte)((serial_number & 0x0000FF00) >> 8);
             // The serial number uses 21 bits; the top three bits of this byte are set to 1.
@@ -394,11 +394,11 @@ namespace Dorlavio
 
             msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
-            msg.ID = (UInt32)PGN130820;
+            msg.ID = PGN130820;
 
             // first var_id, frame 0
             msg.Data[0] = (byte)((sequence_number + frame_count));
-            msg.Data[1] = (byte)number_of_bytes;
+            msg.Data[1] = number_of_bytes;
             msg.Data[2] = (byte)(serial_number & 0x000000FF); //lsb
             msg.Data[3] = (byte)((serial_number & 0x0000FF00) >> 8);
             msg.Data[4] = (byte)((serial_number & 0x001F0000) >> 16 | (0x7 << 5));
@@ -473,7 +473,7 @@ namespace Dorlavio
 
             // first var_id, frame 0
             msg.Data[0] = (byte)((sequence_number + frame_count));
-            msg.Data[1] = (byte)number_of_bytes;
+            msg.Data[1] = number_of_bytes;
             msg.Data[2] = (byte)(serialNumber & 0x000000FF); //lsb
             msg.Data[3] = (byte)((serialNumber & 0x0000FF00) >> 8);
             msg.Data[4] = (byte)((serialNumber & 0x001F0000) >> 16 | (0x7 << 5));
@@ -529,7 +529,7 @@ namespace Dorlavio
 
             // first var_id, frame 0
             msg.Data[0] = (byte)((sequence_number + frame_count));
-            msg.Data[1] = (byte)number_of_bytes;
+            msg.Data[1] = number_of_bytes;
             msg.Data[2] = (byte)(serialNumber & 0x000000FF); //lsb
             msg.Data[3] = (byte)((serialNumber & 0x0000FF00) >> 8);
             msg.Data[4] = (byte)((serialNumber & 0x001F0000) >> 16 | (0x7 << 5));
@@ -593,7 +593,7 @@ namespace Dorlavio
 
             // first var_id, frame 0
             msg.Data[0] = (byte)((sequence_number + frame_count));
-            msg.Data[1] = (byte)number_of_bytes;
+            msg.Data[1] = number_of_bytes;
             msg.Data[2] = (byte)(serialNumber & 0x000000FF); //lsb
             msg.Data[3] = (byte)((serialNumber & 0x0000FF00) >> 8);
             // Unlike the register messages, the top three bits here stay 0.
@@ -633,7 +633,7 @@ namespace Dorlavio
             // first var_id, frame 0
             msg.Data[0] = (byte)(updatRate & 0xFF); //lsb
             msg.Data[1] = (byte)((updatRate & 0xFF00) >> 8);
-            msg.Data[2] = (byte)hartbeatSequenceCounter;
+            msg.Data[2] = hartbeatSequenceCounter;
             msg.Data[3] = 0xFF;
             msg.Data[4] = 0xFF;
             msg.Data[5] = 0xFF;
