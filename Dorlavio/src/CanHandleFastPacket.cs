@@ -628,7 +628,7 @@ namespace Dorlavio
 
             msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 8;
-            msg.ID = 502272496;
+            msg.ID = PGN126993;
 
             // first var_id, frame 0
             msg.Data[0] = (byte)(updatRate & 0xFF); //lsb
@@ -655,7 +655,7 @@ namespace Dorlavio
 
             msg.MsgType = MsgTypes.MSGTYPE_EXTENDED;
             msg.Len = 3;
-            msg.ID = 418054128;
+            msg.ID = PGN59904_ISOREQUEST;
 
 
             // The 3-byte request payload holds a PGN, low byte first.

@@ -366,10 +366,10 @@ namespace Dorlavio
                                     var test = fastpacket_data.ID & 0x1FFFF00;
 
                                     //Check if received PGN is defined for logging
-                                    if (test == 0x1FF0500 ||
-                                        test == 0x1FF0600 ||
-                                        test == 0x1FF0700 ||
-                                        test == 0x1FF0800)
+                                    if (test == CanHandleFastPacket.PGN130821 ||
+                                        test == CanHandleFastPacket.PGN130822 ||
+                                        test == CanHandleFastPacket.PGN130823 ||
+                                        test == CanHandleFastPacket.PGN130824)
                                     {
                                         // The payload is read as little-endian 32-bit words, and
                                         // trailing bytes that do not fill a word are dropped. A
@@ -413,7 +413,7 @@ namespace Dorlavio
                                         canReceiveTimer.Enabled = false;
                                         UpdateTimer(data[0]);
                                     }
-                                    else if (test == 0x1FF0300 && fastpacket_data.data.Length > 6)
+                                    else if (test == CanHandleFastPacket.PGN130819 && fastpacket_data.data.Length > 6)
                                     {
                                         try
                                         {
@@ -453,7 +453,7 @@ namespace Dorlavio
                                                               fastpacket_data.data.Length);
                                         }
                                     }
-                                    else if (test == 0x1FF0000)
+                                    else if (test == CanHandleFastPacket.PGN130816)
                                     {
                                         // Get instance from device
                                         try
@@ -1154,12 +1154,12 @@ namespace Dorlavio
         /// </summary>
         private void SetPGNFilters()
         {
-            ModuleQueue.PGNFilterFastPacket.Add(0x01FF0000);
-            ModuleQueue.PGNFilterFastPacket.Add(0x01FF0300);
-            ModuleQueue.PGNFilterFastPacket.Add(0x01FF0500);
-            ModuleQueue.PGNFilterFastPacket.Add(0x01FF0600);
-            ModuleQueue.PGNFilterFastPacket.Add(0x01FF0700);
-            ModuleQueue.PGNFilterFastPacket.Add(0x01FF0800);
+            ModuleQueue.PGNFilterFastPacket.Add(CanHandleFastPacket.PGN130816);
+            ModuleQueue.PGNFilterFastPacket.Add(CanHandleFastPacket.PGN130819);
+            ModuleQueue.PGNFilterFastPacket.Add(CanHandleFastPacket.PGN130821);
+            ModuleQueue.PGNFilterFastPacket.Add(CanHandleFastPacket.PGN130822);
+            ModuleQueue.PGNFilterFastPacket.Add(CanHandleFastPacket.PGN130823);
+            ModuleQueue.PGNFilterFastPacket.Add(CanHandleFastPacket.PGN130824);
 
             foreach (var filter in busDeviceFilter)
                 if (!filter.fastPacket)

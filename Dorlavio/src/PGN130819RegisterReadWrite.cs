@@ -85,19 +85,19 @@ namespace Dorlavio
             string messageTypeString = "";
             switch (messageType)
             {
-                case 0:
+                case CanHandleFastPacket.MESSAGE_TYPE_REQUEST_REGISTER:
                     messageTypeString = "Request";
                     break;
-                case 1:
+                case CanHandleFastPacket.MESSAGE_TYPE_ACK:
                     messageTypeString = "ACK";
                     break;
-                case 2:
+                case CanHandleFastPacket.MESSAGE_TYPE_SET_REGISTER:
                     messageTypeString = "Set Regster";
                     break;
-                case 3:
+                case CanHandleFastPacket.MESSAGE_TYPE_NACK_REGISTER:
                     messageTypeString = "NACK register not supported";
                     break;
-                case 4:
+                case CanHandleFastPacket.MESSAGE_TYPE_NACK_OUT_OF_RANGE:
                     messageTypeString = "NACK value out of range";
                     break;
                 // Unknown message types are written as their number, so the line is still

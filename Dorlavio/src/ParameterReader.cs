@@ -71,7 +71,7 @@ namespace Dorlavio
             ModuleQueue = new ModuleQueue(new ConcurrentQueue<TCLightMsg>(), new List<uint>(), ModuleQueue.SingleQueueType_E.MODULE_SIN_QUEUE);
             // Only fast packets with this PGN are queued for this reader, and the handler is set
             // up with the same filter list.
-            ModuleQueue.PGNFilterFastPacket.Add(0x1FF0300);  //0x1FF0300 = 33489664;
+            ModuleQueue.PGNFilterFastPacket.Add(CanHandleFastPacket.PGN130819);  //0x1FF0300 = 33489664;
 
 
             fast_packet_handler = new CanHandleFastPacket();
@@ -131,7 +131,7 @@ namespace Dorlavio
                         {
                             this.currentParameterNumber = (UInt16)storedDeviceConfig.registers[parameterIndex].registerNumber.Value;
                         }
-                        fast_packet_handler.SendFastPacketMessagePGN130819(serial_number, 0, currentParameterNumber, 0);
+                        fast_packet_handler.SendFastPacketMessagePGN130819(serial_number, CanHandleFastPacket.MESSAGE_TYPE_REQUEST_REGISTER, currentParameterNumber, 0);
                         // The index is advanced right after sending, so the reply handler and the
                         // timer both refer to the register in flight as parameterIndex - 1. The
                         // lock keeps them from acting on a request half armed.
@@ -196,7 +196,7 @@ namespace Dorlavio
                                     // request, is seen and the reply is not logged twice or under
                                     // another register.
                                     mutexLock.WaitOne();
-                                    if (!readNextParameter && command == 1 && serial_number == this.serial_number && fast_packet_number == this.currentParameterNumber)
+                                    if (!readNextParameter && command == CanHandleFastPacket.MESSAGE_TYPE_ACK && serial_number == this.serial_number && fast_packet_number == this.currentParameterNumber)
                                     {
                                         // The timeout is stopped before decoding, so a slow decode
                                         // cannot trigger a resend of a register that was already
