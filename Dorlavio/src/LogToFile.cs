@@ -412,33 +412,33 @@ namespace Dorlavio
                             // the exception in case the last data element can't be found.
                             try
                             {
-                                switch (logger_device_info.ChannelInfo[setup_channelnr_2darray[0, i]].ChDataType)
+                                switch (logger_device_info.ChannelInfo[setup_channelnr_2darray[PGN130821_index, i]].ChDataType)
                                 {
                                     case "uInt32":
                                         // The column is offset by 1 because column 0 holds the
                                         // time.
-                                        loggdata[linenumber, setup_loggdata_2darray[0, i] + 1] = Convert.ToString(PGNdata[i + 1]);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130821_index, i] + 1] = Convert.ToString(PGNdata[i + 1]);
                                         break;
                                     case "Int32":
                                         // The raw 32 bits are reinterpreted rather than converted.
                                         // For example, 0xFFFFFFFF becomes -1 here, where the
                                         // uInt32 case would give 4294967295.
                                         int my_int = BitConverter.ToInt32(BitConverter.GetBytes(PGNdata[i + 1]), 0);
-                                        loggdata[linenumber, setup_loggdata_2darray[0, i] + 1] = Convert.ToString(my_int);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130821_index, i] + 1] = Convert.ToString(my_int);
                                         break;
                                     case "Binary":
                                         // Binary channels are written as a base-2 string without
                                         // leading zeros. For example, 5 becomes "101".
-                                        loggdata[linenumber, setup_loggdata_2darray[0, i] + 1] = Convert.ToString(PGNdata[i + 1], 2);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130821_index, i] + 1] = Convert.ToString(PGNdata[i + 1], 2);
                                         break;
                                     case "Float":
                                         // A float channel arrives as its IEEE 754 bit pattern in a
                                         // uint, so the bytes are reinterpreted, not cast.
                                         float my_float = BitConverter.ToSingle(BitConverter.GetBytes(PGNdata[i + 1]), 0);
-                                        loggdata[linenumber, setup_loggdata_2darray[0, i] + 1] = Convert.ToString(my_float);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130821_index, i] + 1] = Convert.ToString(my_float);
                                         break;
                                     default:
-                                        loggdata[linenumber, setup_loggdata_2darray[0, i] + 1] = Convert.ToString(PGNdata[i + 1]);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130821_index, i] + 1] = Convert.ToString(PGNdata[i + 1]);
                                         break;
                                 }
                             }
@@ -457,24 +457,24 @@ namespace Dorlavio
                             // catch exception in case we receive a zero length packet
                             try
                             {
-                                switch (logger_device_info.ChannelInfo[setup_channelnr_2darray[1, i]].ChDataType)
+                                switch (logger_device_info.ChannelInfo[setup_channelnr_2darray[PGN130822_index, i]].ChDataType)
                                 {
                                     case "uInt32":
-                                        loggdata[linenumber, setup_loggdata_2darray[1, i] + 1] = Convert.ToString(PGNdata[i + 1]);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130822_index, i] + 1] = Convert.ToString(PGNdata[i + 1]);
                                         break;
                                     case "Int32":
                                         int my_int = BitConverter.ToInt32(BitConverter.GetBytes(PGNdata[i + 1]), 0);
-                                        loggdata[linenumber, setup_loggdata_2darray[1, i] + 1] = Convert.ToString(my_int);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130822_index, i] + 1] = Convert.ToString(my_int);
                                         break;
                                     case "Binary":
-                                        loggdata[linenumber, setup_loggdata_2darray[1, i] + 1] = Convert.ToString(PGNdata[i + 1], 2);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130822_index, i] + 1] = Convert.ToString(PGNdata[i + 1], 2);
                                         break;
                                     case "Float":
                                         float my_float = BitConverter.ToSingle(BitConverter.GetBytes(PGNdata[i + 1]), 0);
-                                        loggdata[linenumber, setup_loggdata_2darray[1, i] + 1] = Convert.ToString(my_float);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130822_index, i] + 1] = Convert.ToString(my_float);
                                         break;
                                     default:
-                                        loggdata[linenumber, setup_loggdata_2darray[1, i] + 1] = Convert.ToString(PGNdata[i + 1]);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130822_index, i] + 1] = Convert.ToString(PGNdata[i + 1]);
                                         break;
                                 }
                             }
@@ -494,24 +494,24 @@ namespace Dorlavio
                             // catch exception in case we receive a zero length packet
                             try
                             {
-                                switch (logger_device_info.ChannelInfo[setup_channelnr_2darray[2, i]].ChDataType)
+                                switch (logger_device_info.ChannelInfo[setup_channelnr_2darray[PGN130823_index, i]].ChDataType)
                                 {
                                     case "uInt32":
-                                        loggdata[linenumber, setup_loggdata_2darray[2, i] + 1] = Convert.ToString(PGNdata[i + 1]);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130823_index, i] + 1] = Convert.ToString(PGNdata[i + 1]);
                                         break;
                                     case "Int32":
                                         int my_int = BitConverter.ToInt32(BitConverter.GetBytes(PGNdata[i + 1]), 0);
-                                        loggdata[linenumber, setup_loggdata_2darray[2, i] + 1] = Convert.ToString(my_int);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130823_index, i] + 1] = Convert.ToString(my_int);
                                         break;
                                     case "Binary":
-                                        loggdata[linenumber, setup_loggdata_2darray[2, i] + 1] = Convert.ToString(PGNdata[i + 1], 2);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130823_index, i] + 1] = Convert.ToString(PGNdata[i + 1], 2);
                                         break;
                                     case "Float":
                                         float my_float = BitConverter.ToSingle(BitConverter.GetBytes(PGNdata[i + 1]), 0);
-                                        loggdata[linenumber, setup_loggdata_2darray[2, i] + 1] = Convert.ToString(my_float);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130823_index, i] + 1] = Convert.ToString(my_float);
                                         break;
                                     default:
-                                        loggdata[linenumber, setup_loggdata_2darray[2, i] + 1] = Convert.ToString(PGNdata[i + 1]);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130823_index, i] + 1] = Convert.ToString(PGNdata[i + 1]);
                                         break;
                                 }
                             }
@@ -531,24 +531,24 @@ namespace Dorlavio
                             // catch exception in case we receive a zero length packet
                             try
                             {
-                                switch (logger_device_info.ChannelInfo[setup_channelnr_2darray[3, i]].ChDataType)
+                                switch (logger_device_info.ChannelInfo[setup_channelnr_2darray[PGN130824_index, i]].ChDataType)
                                 {
                                     case "uInt32":
-                                        loggdata[linenumber, setup_loggdata_2darray[3, i] + 1] = Convert.ToString(PGNdata[i + 1]);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130824_index, i] + 1] = Convert.ToString(PGNdata[i + 1]);
                                         break;
                                     case "Int32":
                                         int my_int = BitConverter.ToInt32(BitConverter.GetBytes(PGNdata[i + 1]), 0);
-                                        loggdata[linenumber, setup_loggdata_2darray[3, i] + 1] = Convert.ToString(my_int);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130824_index, i] + 1] = Convert.ToString(my_int);
                                         break;
                                     case "Binary":
-                                        loggdata[linenumber, setup_loggdata_2darray[3, i] + 1] = Convert.ToString(PGNdata[i + 1], 2);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130824_index, i] + 1] = Convert.ToString(PGNdata[i + 1], 2);
                                         break;
                                     case "Float":
                                         float my_float = BitConverter.ToSingle(BitConverter.GetBytes(PGNdata[i + 1]), 0);
-                                        loggdata[linenumber, setup_loggdata_2darray[3, i] + 1] = Convert.ToString(my_float);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130824_index, i] + 1] = Convert.ToString(my_float);
                                         break;
                                     default:
-                                        loggdata[linenumber, setup_loggdata_2darray[3, i] + 1] = Convert.ToString(PGNdata[i + 1]);
+                                        loggdata[linenumber, setup_loggdata_2darray[PGN130824_index, i] + 1] = Convert.ToString(PGNdata[i + 1]);
                                         break;
                                 }
                             }
@@ -619,7 +619,7 @@ namespace Dorlavio
                                         loggdata[linenumber, filter.loggerIndex + 1] = value.ToString("0.######");
                                         break;
                                     case "Float":
-                                        value = ((float)BitConverter.ToSingle(BitConverter.GetBytes(PGNdata[0]), 0)) *
+                                        value = (BitConverter.ToSingle(BitConverter.GetBytes(PGNdata[0]), 0)) *
                                             filter.resolution + filter.offset;
                                         loggdata[linenumber, filter.loggerIndex + 1] = value.ToString("0.######");
                                         break;
@@ -820,8 +820,7 @@ namespace Dorlavio
 
         private void ClearLoggdata()
         {
-            String[,] emptyarray = new String[, ] { };
-            loggdata = emptyarray;
+            loggdata = new String[, ] { };
         }
 
         /// <summary>
