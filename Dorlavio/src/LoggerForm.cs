@@ -191,7 +191,7 @@ namespace Dorlavio
 
                 sLinkDevices.Add(device);
                 // One entry per connected device in the list given to BusValuesList.
-                var temp = new BusDevices
+                var busDevice = new BusDevices
                 {
                     type = device.DeviceType,
                     SerialNumber = device.SerialNumber.ToUInt32(),
@@ -203,24 +203,24 @@ namespace Dorlavio
                     {
                         // Instance numbers 1 to 6 map to position names, and 0 or any other value
                         // shows "-". A device without an instance reply keeps instance unset.
-                        if (devicesInstance.instance == 0) temp.instance = "-";
-                        else if (devicesInstance.instance == 1) temp.instance = "Bow Port";
-                        else if (devicesInstance.instance == 2) temp.instance = "Stern Port";
-                        else if (devicesInstance.instance == 3) temp.instance = "Bow Starboard";
-                        else if (devicesInstance.instance == 4) temp.instance = "Stern Starboard";
-                        else if (devicesInstance.instance == 5) temp.instance = "Port";
-                        else if (devicesInstance.instance == 6) temp.instance = "Starboard";
-                        else temp.instance = "-";
+                        if (devicesInstance.instance == 0) busDevice.instance = "-";
+                        else if (devicesInstance.instance == 1) busDevice.instance = "Bow Port";
+                        else if (devicesInstance.instance == 2) busDevice.instance = "Stern Port";
+                        else if (devicesInstance.instance == 3) busDevice.instance = "Bow Starboard";
+                        else if (devicesInstance.instance == 4) busDevice.instance = "Stern Starboard";
+                        else if (devicesInstance.instance == 5) busDevice.instance = "Port";
+                        else if (devicesInstance.instance == 6) busDevice.instance = "Starboard";
+                        else busDevice.instance = "-";
                     }
 
-                busDevices.Add(temp);
+                busDevices.Add(busDevice);
             }
 
             // Users with device control access get an extra entry in the bus list with type 255
             // and serial number 0.
             if (userProfileInfo.IsDeviceControlAccess())
             {
-                var temp = new BusDevices
+                var busDevice = new BusDevices
                 {
                     type = 255,
                     SerialNumber = 0,
@@ -228,7 +228,7 @@ namespace Dorlavio
                     hwVersion = " ",
                     instance = " "
                 };
-                busDevices.Add(temp);
+                busDevices.Add(busDevice);
             }
 
 
@@ -237,8 +237,8 @@ namespace Dorlavio
             // boxes remain for selection.
             try
             {
-                var Databases = busLogger.setupTreeView(_logger_device_info);
-                setupTreeView(Databases, busListView);
+                var busTree = busLogger.setupTreeView(_logger_device_info);
+                setupTreeView(busTree, busListView);
             }
             catch (Exception ex)
             {
@@ -292,16 +292,16 @@ namespace Dorlavio
                             // Masking with 0x1FFFF00 drops the source byte and everything above
                             // bit 24, so the same message from different senders gives one key.
                             // For ID 0x09F80123 this gives 0x1F80100.
-                            var temp = singlePacketMsg.ID & 0x1FFFF00;
-                            Console.WriteLine(" ID_type: {0:X}", temp);
+                            var pgnID = singlePacketMsg.ID & 0x1FFFF00;
+                            Console.WriteLine(" ID_type: {0:X}", pgnID);
                             foreach (var filter in busDeviceFilter)
                             {
                                 // For a non-NMEA filter, this one masked ID is replaced by the
-                                // full 25-bit ID including the source byte. temp keeps the
+                                // full 25-bit ID including the source byte. pgnID keeps the
                                 // replaced value for the remaining filters of this message.
-                                if (filter.notNMEA200 && temp == 0x1F80200) temp = singlePacketMsg.ID & 0x1FFFFFF;
+                                if (filter.notNMEA200 && pgnID == 0x1F80200) pgnID = singlePacketMsg.ID & 0x1FFFFFF;
 
-                                if (filter.pgnID == temp)
+                                if (filter.pgnID == pgnID)
                                 {
                                     // The sender must match the address learned for the filter's
                                     // serial number. Non-NMEA filters and the two listed IDs are
@@ -345,7 +345,7 @@ namespace Dorlavio
 
                                             var uintAsFloat = BitConverter.ToSingle(BitConverter.GetBytes(data[0]), 0);
 
-                                            log_to_file.populate_log(temp, data, true, busDeviceFilter, filter.sourceAddress,
+                                            log_to_file.populate_log(pgnID, data, true, busDeviceFilter, filter.sourceAddress,
                                                                      filter.dataName);
                                             if (filter.pgnID == 0x1CFFF800)
                                                 Console.WriteLine("Name: " + filter.dataName + " Value:  " + filter.unit);
@@ -363,13 +363,13 @@ namespace Dorlavio
                             if (fastpacket_data.packet_ok)
                                 if (loggingStarted)
                                 {
-                                    var test = fastpacket_data.ID & 0x1FFFF00;
+                                    var pgnID = fastpacket_data.ID & 0x1FFFF00;
 
                                     //Check if received PGN is defined for logging
-                                    if (test == CanHandleFastPacket.PGN130821 ||
-                                        test == CanHandleFastPacket.PGN130822 ||
-                                        test == CanHandleFastPacket.PGN130823 ||
-                                        test == CanHandleFastPacket.PGN130824)
+                                    if (pgnID == CanHandleFastPacket.PGN130821 ||
+                                        pgnID == CanHandleFastPacket.PGN130822 ||
+                                        pgnID == CanHandleFastPacket.PGN130823 ||
+                                        pgnID == CanHandleFastPacket.PGN130824)
                                     {
                                         // The payload is read as little-endian 32-bit words, and
                                         // trailing bytes that do not fill a word are dropped. A
@@ -397,14 +397,14 @@ namespace Dorlavio
 
                                         try
                                         {
-                                            log_to_file.populate_log(test, data, false, busDeviceFilter,
+                                            log_to_file.populate_log(pgnID, data, false, busDeviceFilter,
                                                                      fastpacket_data.source_address);
                                             //Get time from logger device
                                             this.time = data[0];
                                         }
                                         catch
                                         {
-                                            Console.WriteLine("Populate log exception " + test + " " + data + " " +
+                                            Console.WriteLine("Populate log exception " + pgnID + " " + data + " " +
                                                               busDeviceFilter + " " + fastpacket_data.source_address);
                                         }
 
@@ -413,7 +413,7 @@ namespace Dorlavio
                                         canReceiveTimer.Enabled = false;
                                         UpdateTimer(data[0]);
                                     }
-                                    else if (test == CanHandleFastPacket.PGN130819 && fastpacket_data.data.Length > 6)
+                                    else if (pgnID == CanHandleFastPacket.PGN130819 && fastpacket_data.data.Length > 6)
                                     {
                                         try
                                         {
@@ -453,7 +453,7 @@ namespace Dorlavio
                                                               fastpacket_data.data.Length);
                                         }
                                     }
-                                    else if (test == CanHandleFastPacket.PGN130816)
+                                    else if (pgnID == CanHandleFastPacket.PGN130816)
                                     {
                                         // Get instance from device
                                         try
@@ -463,7 +463,7 @@ namespace Dorlavio
                                             // nibble of byte 3.
                                             var serial      = (uint) (fastpacket_data.data[9] + (fastpacket_data.data[10] << 8) + ((fastpacket_data.data[11] & 0x1F) << 16));
                                             var source      = fastpacket_data.source_address;
-                                            var deviceInfoo = (uint) (fastpacket_data.data[3] & 0x0F);
+                                            var instance = (uint) (fastpacket_data.data[3] & 0x0F);
                                             // This is where filters learn the current source
                                             // address of their device. Until a message from that
                                             // serial number arrives, filters that need a matching
@@ -472,7 +472,7 @@ namespace Dorlavio
                                                 if (filter.serialNumber == serial)
                                                 {
                                                     filter.sourceAddress = source;
-                                                    filter.instance = deviceInfoo;
+                                                    filter.instance = instance;
                                                 }
 
                                             // True only during the short start-up run in the
@@ -480,10 +480,10 @@ namespace Dorlavio
                                             // then.
                                             if (getInstance)
                                             {
-                                                var temp = new BusDevicesInstance();
-                                                temp.SerialNumber = serial;
-                                                temp.instance = deviceInfoo;
-                                                busDevicesInstance.Add(temp);
+                                                var deviceInstance = new BusDevicesInstance();
+                                                deviceInstance.SerialNumber = serial;
+                                                deviceInstance.instance = instance;
+                                                busDevicesInstance.Add(deviceInstance);
                                             }
                                         }
                                         catch (Exception ex)
@@ -499,7 +499,7 @@ namespace Dorlavio
                                         // here requires the sender to match the learned source
                                         // address.
                                         foreach (var filter in busDeviceFilter)
-                                            if (filter.pgnID == test && filter.sourceAddress == fastpacket_data.source_address)
+                                            if (filter.pgnID == pgnID && filter.sourceAddress == fastpacket_data.source_address)
                                                 if ((filter.useIndexFilter &&
                                                      filter.indexFilterID == fastpacket_data.data[0]) ||
                                                     !filter.useIndexFilter)
@@ -529,7 +529,7 @@ namespace Dorlavio
 
                                                         var uintAsFloat = BitConverter.ToSingle(BitConverter.GetBytes(data[0]), 0);
 
-                                                        log_to_file.populate_log(test, data, true, busDeviceFilter,
+                                                        log_to_file.populate_log(pgnID, data, true, busDeviceFilter,
                                                                                  fastpacket_data.source_address,
                                                                                  filter.dataName);
                                                         Console.WriteLine("Name: " + filter.dataName + " Value: " +
@@ -1184,7 +1184,7 @@ namespace Dorlavio
         /// </summary>
         private void uploadToolStripButton_Click(object sender, EventArgs e)
         {
-            var noFilesToUpload  = false;
+            var dataUploaded  = false;
             var failCount        = 0;
 
             var currentDir = Directory.GetParent(Application.LocalUserAppDataPath).ToString();
@@ -1238,7 +1238,7 @@ namespace Dorlavio
                         logFiles[i] = logFiles[i].Remove(0, (currentDir + "//Logs").Length + 1);
                         // Set once any file is attempted; if still false at the end, nothing was
                         // found to upload.
-                        noFilesToUpload = true;
+                        dataUploaded = true;
 
                         // A failed upload throws, which skips the remaining files of this group
                         // and counts one failure.
@@ -1256,7 +1256,7 @@ namespace Dorlavio
                         for (var i = 0; i < readLogFiles.Length; i++)
                         {
                             readLogFiles[i] = readLogFiles[i].Remove(0, (currentDir + "//Read log//").Length);
-                            noFilesToUpload = true;
+                            dataUploaded = true;
 
                             if (ZipHandler.UploadZipUsingSFTP(currentDir + "//Read log//", readLogFiles[i],
                                                               "//filer//Users//" + userProfileInfo.GetUser() +
@@ -1280,7 +1280,7 @@ namespace Dorlavio
                     for (var i = 0; i < faultCodeFiles.Length; i++)
                     {
                         faultCodeFiles[i] = faultCodeFiles[i].Remove(0, (currentDir + "//Fault Codes//").Length);
-                        noFilesToUpload = true;
+                        dataUploaded = true;
 
                         if (ZipHandler.UploadZipUsingSFTP(currentDir + "//Fault Codes//", faultCodeFiles[i],
                                                           "//filer//Users//" + userProfileInfo.GetUser() +
@@ -1305,7 +1305,7 @@ namespace Dorlavio
                 MessageBox.Show("Failed to upload check internet connection");
             }
 
-            if (noFilesToUpload == false) MessageBox.Show("No files to upload");
+            if (dataUploaded == false) MessageBox.Show("No files to upload");
         }
 
         /// <summary>
@@ -1315,44 +1315,44 @@ namespace Dorlavio
         private void saveToolStripButton_Click(object sender, EventArgs e)
         {
             var logPath = Directory.GetParent(Application.LocalUserAppDataPath)?.ToString() + "\\Logs\\";
-            var course = new DirectoryInfo(logPath);
+            var logDirectory = new DirectoryInfo(logPath);
             //Get the last updated file
             Directory.GetFiles(logPath, "*.zip", SearchOption.TopDirectoryOnly);
-            var courseFile = course.GetFiles("*.zip", SearchOption.TopDirectoryOnly)
+            var lastLogFile = logDirectory.GetFiles("*.zip", SearchOption.TopDirectoryOnly)
                                    .OrderByDescending(f => f.LastWriteTime)
                                    .First();
 
-            var tempName = courseFile.Name;
+            var tempName = lastLogFile.Name;
             var rgx = new Regex("[']");
             // Apostrophes in the suggested file name are replaced with underscores.
             tempName = rgx.Replace(tempName, "_");
 
-            var s = new SaveFileDialog();
-            s.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            s.Filter = null;
-            s.FileName = tempName;
-            s.RestoreDirectory = true;
+            var saveFileDialog = new SaveFileDialog();
+            saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            saveFileDialog.Filter = null;
+            saveFileDialog.FileName = tempName;
+            saveFileDialog.RestoreDirectory = true;
 
-            var result = s.ShowDialog(this);
+            var result = saveFileDialog.ShowDialog(this);
 
             if (result == DialogResult.OK)
             {
                 try
                 {
                     ExceptionHandler.LogAction("Store Log");
-                    var change_dir_name = s.FileName;
-                    string zipFolder = "ZIP_PASSWORD_PLACEHOLDER";
+                    var change_dir_name = saveFileDialog.FileName;
+                    string zipPassword = "ZIP_PASSWORD_PLACEHOLDER";
 
-                    var zipToExtract = logPath + "//" + courseFile.Name;
+                    var zipToExtract = logPath + "//" + lastLogFile.Name;
 
-                    var fakezip = new FastZip();
-                    fakezip.Password = zipFolder;
+                    var fastZip = new FastZip();
+                    fastZip.Password = zipPassword;
 
                     var targetDir = change_dir_name;
 
                     var fileFilter = null as string;
 
-                    fakezip.ExtractZip(zipToExtract, targetDir, fileFilter);
+                    fastZip.ExtractZip(zipToExtract, targetDir, fileFilter);
                 }
                 catch (Exception exception)
                 {
@@ -1540,15 +1540,15 @@ namespace Dorlavio
         /// <summary>
         /// Copies the built tree into the form's tree view and expands nodes above checked entries.
         /// </summary>
-        private void setupTreeView(TreeView treeview1, TreeView treeview2)
+        private void setupTreeView(TreeView sourceTree, TreeView targetTree)
         {
-            foreach (TreeNode tn in treeview1.Nodes)
+            foreach (TreeNode tn in sourceTree.Nodes)
             {
-                var temp = new TreeNode(tn.Text);
+                var node = new TreeNode(tn.Text);
 
-                if (CopyChilds(temp, tn)) temp.Expand();
+                if (CopyChilds(node, tn)) node.Expand();
 
-                treeview2.Nodes.Add(temp);
+                targetTree.Nodes.Add(node);
             }
         }
 
@@ -1581,21 +1581,21 @@ namespace Dorlavio
         /// </summary>
         private bool CopyChilds(TreeNode parent, TreeNode willCopied)
         {
-            var temp = false;
+            var hasCheckedChild = false;
             foreach (TreeNode tn in willCopied.Nodes)
             {
                 var treenode = new TreeNode(tn.Text);
                 treenode.Checked = tn.Checked;
                 if (CopyChildLastLevel(treenode, tn))
                 {
-                    temp = true;
+                    hasCheckedChild = true;
                     treenode.Expand();
                 }
 
                 parent.Nodes.Add(treenode);
             }
 
-            return temp;
+            return hasCheckedChild;
         }
 
         /// <summary>
@@ -1604,7 +1604,7 @@ namespace Dorlavio
         /// </summary>
         private bool CopyChildLastLevel(TreeNode parent, TreeNode willCopied)
         {
-            var temp = false;
+            var hasCheckedChild = false;
             foreach (TreeNode tn in willCopied.Nodes)
             {
                 var treenode = new TreeNode(tn.Text);
@@ -1612,7 +1612,7 @@ namespace Dorlavio
                 if (treenode.Checked)
                 {
                     treenode.Expand();
-                    temp = true;
+                    hasCheckedChild = true;
                 }
 
                 CopyChilds(treenode, tn);
@@ -1620,7 +1620,7 @@ namespace Dorlavio
                 parent.Nodes.Add(treenode);
             }
 
-            return temp;
+            return hasCheckedChild;
         }
 
         /// <summary>
