@@ -343,8 +343,6 @@ namespace Dorlavio
                                             //Remove the rest of bits containing other information.
                                             data[0] &= maskGenerator(bitLength);
 
-                                            var uintAsFloat = BitConverter.ToSingle(BitConverter.GetBytes(data[0]), 0);
-
                                             log_to_file.populate_log(pgnID, data, true, busDeviceFilter, filter.sourceAddress,
                                                                      filter.dataName);
                                             if (filter.pgnID == 0x1CFFF800)
@@ -488,9 +486,8 @@ namespace Dorlavio
                                         }
                                         catch (Exception ex)
                                         {
-                                            var bbb = "************************* Exception " + ex +
-                                                      " **********************";
-                                            Console.WriteLine(bbb);
+                                            Console.WriteLine("************************* Exception " + ex +
+                                                              " **********************");
                                         }
                                     }
                                     else
@@ -527,8 +524,6 @@ namespace Dorlavio
                                                         //Remove the rest of bits containing other information.
                                                         data[0] &= maskGenerator(bitLength);
 
-                                                        var uintAsFloat = BitConverter.ToSingle(BitConverter.GetBytes(data[0]), 0);
-
                                                         log_to_file.populate_log(pgnID, data, true, busDeviceFilter,
                                                                                  fastpacket_data.source_address,
                                                                                  filter.dataName);
@@ -537,9 +532,8 @@ namespace Dorlavio
                                                     }
                                                     catch (Exception ex)
                                                     {
-                                                        var bbb = "************************* Exception " + ex +
-                                                                  " **********************";
-                                                        Console.WriteLine(bbb);
+                                                        Console.WriteLine("************************* Exception " + ex +
+                                                                          " **********************");
                                                     }
                                                 }
                                     }
@@ -576,9 +570,7 @@ namespace Dorlavio
                 // waiting.
                 if (logTimeNumber.InvokeRequired)
                 {
-                    var d = new UpdateTimerCallback(UpdateTimer);
-
-                    logTimeNumber.BeginInvoke(d, time);
+                    logTimeNumber.BeginInvoke(new UpdateTimerCallback(UpdateTimer), time);
                 }
                 else
                 {
@@ -1340,15 +1332,13 @@ namespace Dorlavio
                 try
                 {
                     ExceptionHandler.LogAction("Store Log");
-                    var change_dir_name = saveFileDialog.FileName;
+                    var targetDir = saveFileDialog.FileName;
                     string zipPassword = "ZIP_PASSWORD_PLACEHOLDER";
 
                     var zipToExtract = logPath + "//" + lastLogFile.Name;
 
                     var fastZip = new FastZip();
                     fastZip.Password = zipPassword;
-
-                    var targetDir = change_dir_name;
 
                     var fileFilter = null as string;
 
