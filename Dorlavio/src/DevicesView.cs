@@ -257,9 +257,9 @@ namespace Dorlavio
 
                             // This overwrites the DeviceType text written to column 3 at the top
                             // of this method.
-                            Items[index].SubItems[3].Text = _metaInfo.DeviceName((Device)device);
-                            Items[index].SubItems[7].Text = availablefw != null ? ((WelsaVik.ImageInfo)availablefw).Version + "" : "N/A";
-                            Items[index].SubItems[9].Text = availablefw != null ? ((WelsaVik.ImageInfo)availablefw).Description : "N/A";
+                            Items[index].SubItems[3].Text = _metaInfo.DeviceName(device);
+                            Items[index].SubItems[7].Text = availablefw != null ? availablefw.Version + "" : "N/A";
+                            Items[index].SubItems[9].Text = availablefw != null ? availablefw.Description : "N/A";
 
                             // 65535 is the all-ones 16-bit value, which this view treats as
                             // unreadable firmware. The check comes before the version comparisons,
@@ -288,13 +288,13 @@ namespace Dorlavio
                                 Items[index].SubItems[9].Font = new System.Drawing.Font("Tahoma", 8.25F, FontStyle.Regular);
                                 Items[index].SubItems[9].ForeColor = System.Drawing.Color.Black;
                             }
-                            else if (availablefw != null && ((WelsaVik.ImageInfo)availablefw).Version > device.FirmwareVersion )
+                            else if (availablefw != null && availablefw.Version > device.FirmwareVersion )
                             {
                                 Items[index].SubItems[10].Text = "7";
                                 Items[index].SubItems[10].Font = new System.Drawing.Font("Marlett", 14, FontStyle.Bold);
                                 Items[index].SubItems[10].ForeColor = System.Drawing.Color.Navy;
                             }
-                            else if (availablefw != null && ((WelsaVik.ImageInfo)availablefw).Version < device.FirmwareVersion )
+                            else if (availablefw != null && availablefw.Version < device.FirmwareVersion )
                             {
                                 Items[index].SubItems[10].Text = "7";
                                 Items[index].SubItems[10].Font = new System.Drawing.Font("Marlett", 14, FontStyle.Bold);
