@@ -659,7 +659,6 @@ namespace Dorlavio
         /// </summary>
         private void ClearLoggdata()
         {
-            String[,] data = new string[0, 0];
             loggdata = null;
         }
 
