@@ -45,9 +45,9 @@ namespace Dorlavio
 
             // If no value is stored yet, the registry read returns "1". A value that is not a
             // number makes Parse throw.
-            string userKey = GetUSerKeyFromFile();
+            string storedVersion = GetStoredImageVersion();
 
-            currentVersion = UInt32.Parse(userKey);
+            currentVersion = UInt32.Parse(storedVersion);
                 
             if (DownloadVersionXml() == true)
             {
@@ -82,7 +82,7 @@ namespace Dorlavio
                         {
                             // The new version is stored as soon as the user agrees, before any
                             // update runs, so the same version is not offered again.
-                            SaveUserKeyToFile(newVersion.ToString());
+                            SaveImageVersion(newVersion.ToString());
                             newVersionAvailable = true;
                         }
                         else
@@ -155,7 +155,7 @@ namespace Dorlavio
             }
         }
 
-        private string GetUSerKeyFromFile()
+        private string GetStoredImageVersion()
         {
             Microsoft.Win32.RegistryKey Rkey;
             string versionNumber = "";
@@ -168,12 +168,12 @@ namespace Dorlavio
             return versionNumber;
         }
 
-        public void SaveUserKeyToFile(string key)
+        public void SaveImageVersion(string version)
         {
             Microsoft.Win32.RegistryKey Rkey;
 
             using (Rkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Dorlavio keys"))
-                Rkey.SetValue("version", key);
+                Rkey.SetValue("version", version);
         }
     }
 }

@@ -667,7 +667,7 @@ namespace Dorlavio
             }
             else
             {
-                imageVersion.SaveUserKeyToFile("0");
+                imageVersion.SaveImageVersion("0");
             }
         }
 
