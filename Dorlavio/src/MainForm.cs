@@ -1748,9 +1748,9 @@ namespace Dorlavio
             Assembly _assembly;
             string dmPath = Directory.GetParent(Application.LocalUserAppDataPath)?.ToString() + "\\Download Manager.dll";
             _assembly = Assembly.LoadFile(dmPath);
-            var objType = _assembly.GetType("Download_Manager.DownloadManager");
-            var obj = Activator.CreateInstance(objType);
-            var form = (Form)obj;
+            var downloadManagerType = _assembly.GetType("Download_Manager.DownloadManager");
+            var downloadManager = Activator.CreateInstance(downloadManagerType);
+            var form = (Form)downloadManager;
 
             form.ShowDialog();
         }
@@ -1830,10 +1830,10 @@ namespace Dorlavio
 
                 WelsaVik.ExceptionHandler.LogAction("Open Device Control");
 
-                var objType = deviceControlAssembly.GetType("DeviceControl.DeviceForm");
-                var obj = Activator.CreateInstance(objType, invokeParams);
+                var deviceFormType = deviceControlAssembly.GetType("DeviceControl.DeviceForm");
+                var deviceForm = Activator.CreateInstance(deviceFormType, invokeParams);
 
-                object[] newDeviceFormObject = { obj, objType, listDevices.GetSelectedDevice().SerialNumber };
+                object[] newDeviceFormObject = { deviceForm, deviceFormType, listDevices.GetSelectedDevice().SerialNumber };
                 DeviceControlFormList.Add(newDeviceFormObject);
 
                 deviceControlButton.Enabled = false;
