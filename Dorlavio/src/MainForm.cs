@@ -255,7 +255,7 @@ namespace Dorlavio
         {
             FileStream fs = new FileStream(filename, FileMode.Open);
             byte[] data = new byte[fs.Length];
-            int br = fs.Read(data, 0, data.Length);
+            fs.Read(data, 0, data.Length);
             fs.Close();
 
             return data;
@@ -1552,7 +1552,6 @@ namespace Dorlavio
         private void downloadAndSetupProfileInfo()
         {
             String userPath = Directory.GetParent(Application.LocalUserAppDataPath)?.ToString() + "\\u.def";
-            String versionFileUri = (Properties.Resources.UserProfileFileUrl);
 
             if (NetworkInfo.CheckForInternetConnection())
             {
@@ -1749,8 +1748,7 @@ namespace Dorlavio
             string dmPath = Directory.GetParent(Application.LocalUserAppDataPath)?.ToString() + "\\Download Manager.dll";
             _assembly = Assembly.LoadFile(dmPath);
             var downloadManagerType = _assembly.GetType("Download_Manager.DownloadManager");
-            var downloadManager = Activator.CreateInstance(downloadManagerType);
-            var form = (Form)downloadManager;
+            var form = (Form)Activator.CreateInstance(downloadManagerType);
 
             form.ShowDialog();
         }
