@@ -553,14 +553,14 @@ namespace Dorlavio
 
             if (NetworkInfo.CheckForInternetConnection())
             {
-                using (WebClient wdc = new WebClient())
+                using (WebClient webclient = new WebClient())
                 {
-                    wdc.Proxy = null;
+                    webclient.Proxy = null;
                     Uri uri = new Uri(Properties.Resources.ManualFileUrl);
                     Console.WriteLine("url: " + uri + " save addr: " + Directory.GetParent(Application.LocalUserAppDataPath)?.ToString());
                     try
                     {
-                        wdc.DownloadFile(uri, manualPath);
+                        webclient.DownloadFile(uri, manualPath);
                     }
                     catch (Exception exc_man)
                     {
@@ -1555,14 +1555,14 @@ namespace Dorlavio
 
             if (NetworkInfo.CheckForInternetConnection())
             {
-                using (WebClient webdd = new WebClient())
+                using (WebClient webclient = new WebClient())
                 {
-                    webdd.Proxy = null;
+                    webclient.Proxy = null;
                     Uri uri = new Uri(Properties.Resources.UserProfileFileUrl);
                     Console.WriteLine("url: " + uri + " save addr: " + Directory.GetParent(Application.LocalUserAppDataPath)?.ToString());
                     try
                     {
-                        webdd.DownloadFile(uri, userPath);
+                        webclient.DownloadFile(uri, userPath);
                     }
                     catch (Exception exc_2)
                     {
